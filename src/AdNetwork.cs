@@ -1,0 +1,8 @@
+/// <summary>
+/// Enum naming two ad networks; internal by default, so it is visible only within its assembly.
+/// </summary>
+enum AdNetwork
+{
+    ADMOB,
+    FACEBOOK
+}

@@ -1,0 +1,400 @@
+/// <summary>
+/// Declares the shared option lists the game switches on: currencies, the double game's colours,
+/// inventory filters and sorts, store purchase items, knife kinds, skin wear and rarity, reward
+/// sources, rating and dialog outcomes, and the keys for every interface text. Members without an
+/// explicit value are numbered from 0 in declaration order. Inserting or reordering a member
+/// therefore shifts the number of every member after it, which matters wherever a value is turned
+/// into an int, saved or used as an index.
+/// </summary>
+public enum Currency {
+	EURO,
+	USD,
+	GBP,
+	RUB,
+}
+
+public enum DoubleColor {
+	RED,
+	BLACK,
+	GREEN,
+}
+
+public enum Filter {
+	TYPE,
+	WEAPON,
+	QUALITY,
+}
+
+public enum IAPType {
+	REMOVEADS,
+	MYSTERY10,
+	MYSTERY30,
+	MYSTERY35,
+	MYSTERY100,
+}
+
+public enum KnifeType {
+	NORMAL,
+	HUNTSMAN,
+	BUTTERFLY,
+	FALCHION,
+	/// <summary>
+	/// NO_KNIVES has value 4, in the middle of the list rather than at its end, so it is not a
+	/// closing sentinel; later kinds such as BOWIE (7) come after it.
+	/// </summary>
+	NO_KNIVES,
+	NORMAL_CHROMA,
+	SHADOW_DAGGERS,
+	BOWIE,
+	NORMAL_GAMMA,
+	GLOVES,
+	NORMAL_CHROMA_SECOND,
+}
+
+public enum MNAndroidDialogTheme {
+	ThemeDeviceDefaultDark,
+	ThemeDeviceDefaultLight,
+	ThemeHoloDark,
+	ThemeHoloLight,
+	ThemeTraditional,
+}
+
+public enum MNDialogResult {
+	YES,
+	NO,
+	RATED,
+	REMIND,
+	DECLINED,
+	CLOSED,
+}
+
+/// <summary>
+/// HasSymbolAndMatch equals HasSymbol | HasMatch (1 | 2 = 3), so the values combine and test with
+/// bitwise operators even without a Flags attribute. Zero has no name.
+/// </summary>
+internal enum MatchState {
+	HasSymbol = 1,
+	HasMatch = 2,
+	HasSymbolAndMatch = 3,
+}
+
+/// <summary>
+/// As a const, the value is fixed into each caller at build time, so changing it requires
+/// rebuilding the code that reads it.
+/// </summary>
+public static class MaterialUIVersion {
+	public const string currentVersion = "0.2.61";
+}
+
+public enum OSNotificationPermission {
+	NotDetermined,
+	Authorized,
+	Denied,
+}
+
+internal enum RateState {
+	NOT_YET,
+	LATER,
+	RATED,
+	NO,
+}
+
+[System.Serializable]
+public enum ReceiveType {
+	INFINITE,
+	DAILY,
+	FREE_SAMPLE,
+	DOWNLOAD,
+	WATCH_AD,
+	ACTION,
+	COINS,
+}
+
+/// <summary>
+/// Wear runs from BATTLE_SCARRED 0 up to FACTORY_NEW 4, so a larger value means better wear.
+/// </summary>
+public enum SkinCondition {
+	BATTLE_SCARRED,
+	WELL_WORN,
+	FIELD_TESTED,
+	MINIMAL_WEAR,
+	FACTORY_NEW,
+}
+
+/// <summary>
+/// Rarities are numbered WHITE 0 through GOLD 6 in the order listed, so comparing the values ranks
+/// them by that order.
+/// </summary>
+public enum SkinRarity {
+	WHITE,
+	LIGHT_BLUE,
+	BLUE,
+	VIOLET,
+	PINK,
+	RED,
+	GOLD,
+}
+
+public enum SortType {
+	DATE,
+	PRICE,
+	QUALITY,
+	NAME,
+}
+
+/// <summary>
+/// Each member is the key for one interface text, numbered by position from OPEN_CASE 0 to
+/// OFFERWALL_REWARD_INFO 247. BATTLE_SCARRED through FACTORY_NEW repeat the names of SkinCondition
+/// but hold 60 to 64 here. A SkinCondition therefore cannot be cast straight to its Strings key; it
+/// has to be matched by name or offset by 60.
+/// </summary>
+public enum Strings {
+	OPEN_CASE,
+	INVENTORY,
+	STATISTICS,
+	ACHIEVEMENTS,
+	LEADERBOARDS,
+	SOUND,
+	LANGUAGE,
+	LOGOUT,
+	CREDITS,
+	DONATE,
+	INSPECTING,
+	USE_KEY,
+	CASE_STATS,
+	OPENED,
+	STEAM_PRICE,
+	ITEMS_LORE,
+	NEW_ITEM,
+	DISCARD,
+	SAVE,
+	SHARE,
+	FILTERS,
+	ALL_TYPES,
+	ALL_WEAPONS,
+	ALL_QUALITIES,
+	TYPE,
+	EXTERIOR,
+	DROP_DATE,
+	COLLECTION,
+	TRADEUP_ADD,
+	TRADEUP_REMOVE,
+	CHECK_PRICES,
+	REMOVE,
+	CONTRACT,
+	ITEMS,
+	CLEAR,
+	CREATE,
+	TOTAL_CASES_OPENED,
+	BLUE_SKINS,
+	VIOLET_SKINS,
+	PINK_SKINS,
+	RED_SKINS,
+	GOLD_SKINS,
+	STATTRAKS,
+	MONEY_TOTAL_SPEND,
+	MONEY_TOTAL_EARNED,
+	REMOVE_CONFIRM,
+	WARNING,
+	CANCEL,
+	CONTRACT_FULL,
+	CONTRACT_FULL_INFO,
+	CASE,
+	KEY,
+	OPERATION,
+	OPEN_PACKAGE,
+	EXPENSIVE_SKIN,
+	NO_CONNECTION,
+	ERROR,
+	LOGIN,
+	NOT_LOGGED_IN,
+	LOGGED_OUT_SUCCESS,
+	BATTLE_SCARRED,
+	WELL_WORN,
+	FIELD_TESTED,
+	MINIMAL_WEAR,
+	FACTORY_NEW,
+	CONTRACTS_CREATED,
+	NO_HIGHER_TIER,
+	SKINS,
+	SKINS_LIMIT,
+	SIGN_IN_FAILED,
+	WATCH,
+	NOTIFICATIONS,
+	REMINDER_QUESTION,
+	YES,
+	NO,
+	MYSTERY_INFO,
+	ADD_CASES,
+	WATCH_AD,
+	COOLDOWN,
+	NO_CASES,
+	NOTIFICATION_TITLE,
+	NOTIFICATION_TEXT,
+	INVENTORY_VALUE,
+	LOADOUT,
+	REPLACE,
+	CURRENCY,
+	JACKPOT_ADD,
+	JACKPOT_REMOVE,
+	JACKPOT_REJECT_INFO,
+	JACKPOT_LIST_FULL,
+	JACKPOT_DEPOSIT_ADDED,
+	JACKPOT_DEPOSIT_TOO_CHEAP,
+	JACKPOT_WINNER_INFO,
+	JACKPOT_WINNER_YOU,
+	JACKPOT_STARTING,
+	CHANGE_POOL,
+	CHANGE_DEPOSIT,
+	JOIN,
+	SHOW_PLAYERS,
+	JACKPOT_SKINS_IN_DEPOSIT,
+	JACKPOT_DEPOSIT_VALUE,
+	JACKPOT_JOIN_INFO,
+	JACKPOT_CLOSED,
+	CREDITS_AUTHORS,
+	CREDITS_ARTIST,
+	CREDITS_ASSISTANCE,
+	CREDITS_TRANSLATORS,
+	STATS_JACKPOTS_WON,
+	JACKPOT_CHANCE,
+	JACKPOT_MAXIMUM_INFO,
+	JACKPOT_DAILY_LIMIT,
+	STATS_JACKPOTS_PLAYED,
+	RATE_US_TITLE,
+	RATE_US_TEXT,
+	RATE_US_ANSWER_YES,
+	RATE_US_ANSWER_LATER,
+	RATE_US_ANSWER_NO,
+	JACKPOT_POOL_FULL,
+	UPDATE_TITLE,
+	UPDATE_DOWNLOAD,
+	UPDATE_SKIP,
+	PREVIEW_SKINS,
+	FREE_MYSTERY_CASE,
+	PROGRESS,
+	BUY_MYSTERY_CASES,
+	ITEM_BOUGHT,
+	REMOVE_ADS,
+	ITEM_ALREADY_PURCHASED,
+	PURCHASE_FAILED,
+	MYSTERY_ADDED,
+	CUSTOMIZE_PROFILE,
+	PROFILE_NICK,
+	PROFILE_AVATAR,
+	CHOOSE_IMAGE,
+	VERSION,
+	PRIVACY,
+	SUPPORT,
+	EXIT_QUESTION,
+	CASINO,
+	PROFILE,
+	NEXT_RANK,
+	LOGIN_INVITATION,
+	WELCOME,
+	PLAYGAMES_TIP,
+	LEARN_MORE,
+	ROULETTE_EXCHANGE,
+	ROULETTE_WON,
+	ROULETTE_LOST,
+	WITHDRAW_MINIMAL,
+	WITHDRAW_NOT_ENOUGH,
+	ROULETTE_NEW_SKINS,
+	ROULETTE_CURRENT_BET,
+	ROULETTE_SKINS_TO_COINS,
+	ROULETTE_COINS_TO_SKINS,
+	ROULETTE_WITHDRAW_THIS_AMOUNT,
+	ROULETTE_WITHDRAW,
+	COINS,
+	STATS_HIGHEST_BET,
+	STATS_HIGHEST_BET_DOUBLE,
+	ACCESS_DENIED_JACKPOT,
+	ACCESS_DENIED_DOUBLE,
+	RENAME,
+	MODE_SINGLE,
+	MODE_MULTI,
+	FROM_CASINO,
+	RESTORE_IAPS,
+	NO_REWARDED_ADS,
+	SKINS_ON_PAGE,
+	AMOUNT,
+	PAGE,
+	CREDITS_DEVELOPER,
+	INSTALL_LABEL,
+	DOWNLOAD,
+	VERIFYING,
+	NOT_INSTALLED,
+	EQ_SYNCHRONIZED,
+	EQ_NOT_SYNCHRONIZED,
+	CLOUD_SAVE_ERROR,
+	CRASH_BETTING,
+	CRASH_PLACEBET,
+	CRASH_FINISHBET,
+	CRASH_BETLIMIT,
+	CRASH_CASHOUT,
+	CRASH_NEXTROUND,
+	CRASH_CRASHED,
+	STATS_CRASH_WON,
+	STATS_HIGHEST_BET_CRASH,
+	CRASH_LATESTCRASHES,
+	TRADE_LOBBY_YOUR_NAME,
+	TRADE_LOBBY_CHOOSE_TRADER,
+	TRADE_LOBBY_UNABLE_TO_CONNECT,
+	TRADE_WINDOW_YOUR_ITEMS,
+	TRADE_WINDOW_NOT_READY,
+	TRADE_WINDOW_READY,
+	TRADE_WINDOW_SET_READY,
+	TRADE_WINDOW_EDIT_DEPOSIT,
+	TRADE_WINDOW_TRADE_DONE,
+	TRADE_WINDOW_CONFIRMATION,
+	TRADE_WINDOW_CONFIRM_QUESTION,
+	TRADE,
+	TRADES_COUNT,
+	DEPOSIT_TIP,
+	PROMOCODES_REQUESTS_ERROR,
+	PROMOCODES_INCORRECT_CODE,
+	DAILYREWARD_TAP_TO_GET_REWARD,
+	DAILYREWARD_CLAIM,
+	DAILYREWARD_WON_MYSTERY,
+	DAILYREWARD_WON_STICKER,
+	DAILYREWARD_WON_EXP,
+	DAILYREWARD_WON_COINS,
+	DAILYREWARD_WON_SPECIAL,
+	DAILYREWARD_ADDED_MYSTERY,
+	DAILYREWARD_ADDED_STICKER,
+	DAILYREWARD_ADDED_EXP,
+	DAILYREWARD_ADDED_COINS,
+	DAILYREWARD_ADDED_SPECIAL,
+	STICKER,
+	GIFT_CODES,
+	TRADE_WINDOW_WRONG_VERSIONS,
+	OPTIONS_INVENTORY_ANIMATIONS,
+	OFFERS_MORE,
+	OFFERS_OPEN,
+	OPTIONS_HELP,
+	LOGOUT_CONFIRM,
+	RECEIVE,
+	RECEIVE_DAILY_TEXT,
+	WAIT,
+	BUY,
+	RECEIVE_BUY_TEXT,
+	CASE_EXPIRES,
+	DAYS,
+	EQ_DOWNLOAD_SUCCESS,
+	CLOUD_ACCOUNT_CREATED,
+	SET_NICK_SUCCESS,
+	SET_NICK_TOO_SHORT,
+	SET_NICK_TOO_LONG,
+	SET_NICK_WRONG_CHARACTERS,
+	SET_NICK_TAKEN,
+	SET_NICK_WRONG_NICK,
+	SET_NICK_ERROR,
+	TRADE_PLAYER_NOT_FOUND,
+	TRADE_PLAYER_BLOCKED_INVITATIONS,
+	TRADE_YOU_ARE_BANNED,
+	TRADE_YOUR_GUEST_IS_BANNED,
+	TRADE_ANOTHER_INVITATION_IS_ACTIVE,
+	TRADE_UNKNOWN_ERROR,
+	OFFLINE_WARNING,
+	OFFERWALL_REWARD_INFO,
+}

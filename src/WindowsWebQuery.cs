@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+using System.Net.Security;
+
+public class WindowsWebQuery : MonoBehaviour
+{
+    public WindowsWebQuery()
+    {
+    }
+}
