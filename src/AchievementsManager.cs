@@ -82,7 +82,7 @@ public class AchievementsManager
             }
 
             //multitier bundles
-            if (skin.getSkinRarity() >= SkinRarity.PURPLE)
+            if (skin.getSkinRarity() >= SkinRarity.VIOLET)
             {
                 if (droppedSkins.Contains("ump45_grandprix") && droppedSkins.Contains("cz75auto_poleposition"))
                     wrapper.unlockAchievement("ACHIEVEMENT_GTONLINE_ID");

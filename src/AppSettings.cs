@@ -10,6 +10,7 @@ public class AppSettings {
     //consts
     public static readonly int coinsInOneEuro = 10;
     public static readonly int nametagCost = 100;
+    public static readonly string customNameFilter = "^[a-zA-Z0-9 _.,!?'\\-]+$";
     public static int itemsOnPage = 30;
     public static float saveInterval = 60f;
     public static bool developerMode = false;
@@ -32,6 +33,7 @@ public class AppSettings {
 
     public static readonly string ACCESS_TOKEN_ACTIVATE_URL = "https://api.efezgames.example/auth/caseopener_auth.php";
     public static readonly string ACCESS_TOKEN_DEACTIVATE_URL = "https://api.efezgames.example/auth/logout.php";
+    public static readonly string API_URL = "https://api.settings.example/settings.php";
     public static readonly string SET_NICK_URL = "https://api.efezgames.example/auth/setNick.php";
     public static readonly string TOKEN_TAG = "BACKEND_ACCESS_TOKEN";
     public static int ACCESS_TOKEN_FAIL_SLEEP_TIME = 15;// in secs

@@ -112,7 +112,7 @@ public class Case
 
     public Skin getSkinByRarity(SkinRarity r)
     {
-        if (!sorted.ContainsKey(r))
+        if (!sorted.ContainsKey(r) || sorted[r].Count == 0)
         {
             return null;
         }

@@ -70,7 +70,7 @@ public class CustomCasesManager : MonoBehaviour {
                 string weaponName = JsonHelper.fetchString(skinJSON, "weapon");
                 string skinName = JsonHelper.fetchString(skinJSON, "skin");
                 int rarity = JsonHelper.fetchInt(skinJSON, "rarity");
-                float chances = JsonHelper.fetchInt(skinJSON, "chances");
+                float chances = JsonHelper.fetchFloat(skinJSON, "chances");
                 skins.Add(new Skin(weaponName, skinName, rarity, chances));
             }
             CustomCase cs = new CustomCase(name, id, iconURL, keyIconURL, tag, endTime, cornerLabel, baseColor, showKnives, showPercent, minimalVersion, sideBanner, sideBannerTarget, skins);

@@ -66,7 +66,7 @@ public class DailyRewardController : MonoBehaviour
     /// The same key and IV go to AES.Encrypt when the entry is saved and to AES.Decrypt when it is
     /// loaded, so an entry reads back only under the pair it was written with.
     /// </summary>
-    protected String AESKey = "YOUR_AES_KEY_HERE";
+    protected String AESKey = "YOUR_16B_AES_KEY";
     protected String AESIV = "1234567890123456";
 
     /// <summary>

@@ -507,7 +507,7 @@ public class Inventory : MonoBehaviour
         return path;
     }
 
-    public void ClearSkins(bool withBackup, string GoogleID)
+    public void ClearSkins(bool withBackup = false, string GoogleID = "")
     {
         List<Skin> backupList = new List<Skin>();
 

@@ -33,6 +33,15 @@ public class MenuManager : MonoBehaviour
 		tabActive = false;
 	}
 
+	public static void loginMenu()
+	{
+		MenuManager menu = FindObjectOfType<MenuManager>();
+		if (menu != null)
+		{
+			menu.showLocks(false);
+		}
+	}
+
 	void showLocks(bool b)
 	{
 		transform.GetChild(5).GetChild(1).gameObject.SetActive(b);

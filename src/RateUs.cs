@@ -58,7 +58,7 @@ public class RateUs
 	public void checkForRate()
 	{
 		Debug.Log("Checking for rate");
-		if (rateState == RateState.UNKNOWN) 
+		if (rateState == RateState.NOT_YET) 
 		{
 			if (StatsManager.getInstance().getTotalCasesDropped() > 100) 
 			{

@@ -6,7 +6,7 @@ public class RouletteExchangeInfo : MonoBehaviour
     void OnEnable()
     {
         string eurToCryrptoRate = string.Empty;
-        if (CurrencyManager.cur == Cur.EUR)
+        if (CurrencyManager.cur == Currency.EURO)
         {
             eurToCryrptoRate = "1€";
         }

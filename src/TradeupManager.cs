@@ -196,11 +196,12 @@ public class TradeupManager : MonoBehaviour {
             print("Creating " + rarity + " contract. Model is " + model.toInfoString());
             Case c = CaseManager.getInstance().getCaseByName(model.getCaseName());
             c.createList();
-            Skin newSkin = new Skin(c.getSkinByRarity(rarity));
+            Skin newSkin = c.getSkinByRarity(rarity);
             if (newSkin == null) {
                 MsgBox.Show(0, translator.getTranslation(Strings.NO_HIGHER_TIER), translator.getTranslation(Strings.ERROR), click, false, string.Empty, string.Empty, string.Empty);
                 return;
             }
+            newSkin = new Skin(newSkin);
             // The condition is drawn near the model's condition, and the StatTrak and souvenir
             // flags are copied from it.
             newSkin.setCondition(getNewCondition(model.getCondition()));

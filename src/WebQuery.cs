@@ -31,7 +31,7 @@ public class WebQuery : MonoBehaviour {
         StartCoroutine(webCoroutine(url, successCallback, errorCallback, blockMultiTask));
     }
 
-    public void downloadSprite(string url, Action<Sprite> successCallback, Action<string> errorCallback, bool blockMultiTask)
+    public void downloadSprite(string url, Action<Sprite> successCallback, Action<string> errorCallback = null, bool blockMultiTask = false)
     {
         //try to find file in cache
         try

@@ -67,7 +67,7 @@ public class WithdrawWindow : MonoBehaviour
             updateAmount();
         }
 
-        SoundPlayer.getInstance().playContract(SoundPlayer.Contract.Common);
+        SoundPlayer.getInstance().playContract(1);
     }
     void updateAmount()
     {
