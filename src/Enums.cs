@@ -59,15 +59,6 @@ public enum MNAndroidDialogTheme {
 	ThemeTraditional,
 }
 
-public enum MNDialogResult {
-	YES,
-	NO,
-	RATED,
-	REMIND,
-	DECLINED,
-	CLOSED,
-}
-
 /// <summary>
 /// HasSymbolAndMatch equals HasSymbol | HasMatch (1 | 2 = 3), so the values combine and test with
 /// bitwise operators even without a Flags attribute. Zero has no name.

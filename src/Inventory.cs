@@ -186,7 +186,7 @@ public class Inventory : MonoBehaviour
             bf.Serialize(file, skins);
             file.Close();
         }
-        catch (System.IsolatedStorage.IsolatedStorageException e)
+        catch (System.IO.IsolatedStorage.IsolatedStorageException e)
         {
             Debug.LogWarning("IsolatedStorageException: " + e.ToString());
             path = Application.persistentDataPath + "/eq.save";

@@ -77,6 +77,8 @@ public class StubServer {
         string raw = ctx.Request.RawUrl ?? "/";
         int qi = raw.IndexOf('?');
         string path = qi < 0 ? raw : raw[..qi];
+        int s = path.IndexOf('/', 1);
+        if (s > 0 && MatchRelay.Handle(ctx, path.Substring(1, s - 1), path.Substring(s))) return;
         Reply r;
         try {
             r = Route(path, Parse(qi < 0 ? "" : raw[(qi + 1)..], false), ReadForm(ctx.Request), ctx.Request);

@@ -90,6 +90,8 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
+        public enum Axis { Horizontal, Vertical }
+        public void SetSizeWithCurrentAnchors(Axis axis, float size) { if (axis == Axis.Horizontal) sizeDelta.x = size; else sizeDelta.y = size; }
         public Vector2 anchoredPosition, sizeDelta, offsetMin, offsetMax, anchorMin, anchorMax;
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Rect rect { get { return new Rect(0, 0, sizeDelta.x, sizeDelta.y); } }
@@ -143,6 +145,7 @@ namespace UnityEngine
             if (clip != null && !mute) Console.WriteLine("[Sound] " + clip.name);
         }
         public void PlayOneShot(AudioClip clip, float volumeScale) { PlayOneShot(clip); }
+        public void PlayDelayed(float delay) { Play(); }
         public void Stop() { playingUntil = -1f; }
     }
 
@@ -150,6 +153,8 @@ namespace UnityEngine
     {
         public float orthographicSize = 5f;
         public Color backgroundColor;
+        public int pixelWidth { get { return Screen.width; } }
+        public int pixelHeight { get { return Screen.height; } }
         public static Camera main { get { return GameObject.Find("Main Camera")?.GetComponent<Camera>(); } }
     }
 

@@ -195,8 +195,9 @@ namespace UnityEngine.UI
         public float value, size;
     }
 
-    public class InputField : Selectable
+    public class InputField : Selectable, UnityEngine.EventSystems.IPointerClickHandler
     {
+        public void OnPointerClick(UnityEngine.EventSystems.PointerEventData eventData) { }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         public SubmitEvent onEndEdit = new SubmitEvent();
@@ -248,10 +249,14 @@ namespace UnityEngine.UI
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
         public FitMode horizontalFit, verticalFit;
+        public void SetLayoutVertical() { }
     }
+
+    public class GraphicRaycaster : UnityEngine.EventSystems.UIBehaviour { }
 
     public class CanvasScaler : UnityEngine.EventSystems.UIBehaviour
     {
-        public float scaleFactor = 1f;
+        public float scaleFactor = 1f, matchWidthOrHeight;
+        public Vector2 referenceResolution = new Vector2(800, 600);
     }
 }

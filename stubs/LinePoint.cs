@@ -1,3 +1,4 @@
+// Part of the UIMeshLine plugin (moved beside its stand-in): one point of a line, with its curve handles.
 using System;
 using UnityEngine;
 
