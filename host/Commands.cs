@@ -53,7 +53,7 @@ public class Commands
                     field.onEndEdit.Invoke(rest);
                     break;
                 case "show":
-                    GameObject shown = Engine.Find(p[1], true);
+                    GameObject shown = Lookup(p[1], true);
                     if (shown == null) Console.WriteLine("[Host] no object " + p[1]);
                     else Show(shown, 0);
                     break;
@@ -72,9 +72,24 @@ public class Commands
     // A tap reaches only what is on screen: an active object.
     static GameObject Active(string name)
     {
-        GameObject g = GameObject.Find(name);
+        GameObject g = Lookup(name, false);
         if (g == null) Console.WriteLine("[Host] no active object " + name);
         return g;
+    }
+
+    // A name or path; a number in a path is a child index ("Language/2/1" for the second row of a list).
+    public static GameObject Lookup(string path, bool includeInactive)
+    {
+        string[] parts = path.Split('/');
+        int n = Array.FindIndex(parts, p => p.Length > 0 && p.All(char.IsDigit));
+        if (n < 0) return Engine.Find(path, includeInactive);
+        Transform t = n == 0 ? null : Engine.Find(string.Join("/", parts.Take(n)), includeInactive)?.transform;
+        for (int i = n; i < parts.Length && t != null; i++)
+        {
+            int index;
+            t = !int.TryParse(parts[i], out index) ? t.Find(parts[i]) : index < t.childCount ? t.GetChild(index) : null;
+        }
+        return t == null || !includeInactive && !t.gameObject.activeInHierarchy ? null : t.gameObject;
     }
 
     static void Click(GameObject g)

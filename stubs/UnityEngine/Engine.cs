@@ -20,6 +20,7 @@ namespace UnityEngine
         static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         static readonly Stopwatch clock = new Stopwatch();
         static int orderCounter;
+        static float fixedTime;
 
         public static bool Started { get; private set; }
         public static bool QuitRequested { get; internal set; }
@@ -57,6 +58,11 @@ namespace UnityEngine
                     m.started = true;
                     Message(m, "Start");
                 }
+            float frameDelta = Time.deltaTime;
+            Time.deltaTime = Time.fixedDeltaTime;
+            for (fixedTime += frameDelta; fixedTime >= Time.fixedDeltaTime; fixedTime -= Time.fixedDeltaTime)
+                foreach (MonoBehaviour m in behaviours.ToList()) if (m.started && m.isActiveAndEnabled && !m.destroyed) Message(m, "FixedUpdate");
+            Time.deltaTime = frameDelta;
             foreach (MonoBehaviour m in behaviours.ToList()) if (m.started && m.isActiveAndEnabled && !m.destroyed) Message(m, "Update");
             foreach (Invocation i in invocations.ToList())
             {
@@ -267,8 +273,7 @@ namespace UnityEngine
         // Calls a method by name as the engine does for messages, Invoke and buttons; an exception is logged, not thrown.
         public static object Call(object target, string name, object arg, bool hasArg = false)
         {
-            MethodInfo mi = Method(target.GetType(), name, hasArg ? 1 : -1);
-            if (mi == null) mi = Method(target.GetType(), name, 0);
+            MethodInfo mi = Method(target.GetType(), name, hasArg ? 1 : 0) ?? Method(target.GetType(), name, -1);
             if (mi == null) { Debug.LogError(target.GetType().Name + " has no method " + name); return null; }
             object[] args = mi.GetParameters().Length == 0 ? null : new[] { Convert(arg, mi.GetParameters()[0].ParameterType) };
             try { return mi.Invoke(target, args); }
@@ -410,7 +415,11 @@ namespace UnityEngine
                 object blank = null;
                 if (t.IsArray) blank = Array.CreateInstance(t.GetElementType(), 0);
                 else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) blank = Activator.CreateInstance(t);
-                else if (ArtTypes.Contains(t)) blank = Activator.CreateInstance(t == typeof(Texture) ? typeof(Texture2D) : t, true);
+                else if (ArtTypes.Contains(t))
+                {
+                    blank = Activator.CreateInstance(t == typeof(Texture) ? typeof(Texture2D) : t, true);
+                    ((Object)blank).name = f.Name;
+                }
                 else if (t == typeof(GameObject) || IsBlankComponent(t) || t == typeof(Transform) || t == typeof(RectTransform))
                 {
                     GameObject g = new GameObject(f.Name);

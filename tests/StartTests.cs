@@ -1,0 +1,30 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class StartTests
+{
+    [Fact]
+    public void TheSceneStartsWithTheSettingsTheMenuAndTheCaseList()
+    {
+        string log = new HostRun().Run("wait 6", "show Canvas/Menu", "call GameManager openTab 2", "wait 1", "show Canvas/Cases");
+        Assert.Contains("[SETTINGS] Downloaded", log);
+        Assert.Contains("Menu: MenuManager", log);
+        Assert.Equal(32, Regex.Matches(log, @"^ +case_.*: ItemFrame", RegexOptions.Multiline).Count);
+        Assert.Contains("customcase_Daily Case", log);
+        Assert.DoesNotContain("[Exception]", log);
+    }
+
+    [Fact]
+    public void OfflineTheSettingsFailAndTheGameStillStarts()
+    {
+        HostRun host = new HostRun();
+        host.Settings["GAME_OFFLINE"] = "1";
+        string log = host.Run("wait 6", "show Canvas/Menu");
+        Assert.Contains("Query fail. Internet is not available.", log);
+        Assert.Contains("Error during CustomCase download!", log);
+        Assert.DoesNotContain("[SETTINGS] Downloaded", log);
+        Assert.Contains("Menu: MenuManager", log);
+        Assert.DoesNotContain("[Exception]", log);
+    }
+}
