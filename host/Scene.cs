@@ -295,9 +295,19 @@ public static class Scene
     static GameObject Window(string path, params Type[] components)
     {
         GameObject w = Obj(path, new[] { typeof(MenuWindow) }.Concat(components).ToArray());
+        w.GetComponent<MenuWindow>().IN = Clip("IN", "Background", true);
+        w.GetComponent<MenuWindow>().OUT = Clip("OUT", "Background", false);
         Off(Obj(path + "/Background"));
         Obj(path + "/Panel");
         return w;
+    }
+
+    // An animation clip that shows or hides a child (the IN and OUT of a MenuWindow).
+    static AnimationClip Clip(string name, string child, bool active)
+    {
+        AnimationClip clip = new AnimationClip { name = name };
+        clip.SetCurve(child, typeof(GameObject), "m_IsActive", AnimationCurve.Constant(0f, 0.25f, active ? 1f : 0f));
+        return clip;
     }
 
     // A child of a prefab (Obj finds scene objects only).

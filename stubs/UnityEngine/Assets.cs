@@ -52,7 +52,45 @@ namespace UnityEngine
     }
 
     public class AudioClip : Object { public float length; }
-    public class AnimationClip : Object { public float length; }
+
+    public struct Keyframe
+    {
+        public float time, value;
+        public Keyframe(float time, float value) { this.time = time; this.value = value; }
+    }
+
+    public class AnimationCurve
+    {
+        public Keyframe[] keys;
+        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) { return new AnimationCurve(new Keyframe(timeStart, value), new Keyframe(timeEnd, value)); }
+    }
+
+    // A clip holds the values it sets (an object's active flag, a CanvasGroup's alpha); playing it sets their final
+    // values at once, and the clip plays for its length.
+    public class AnimationClip : Object
+    {
+        public float length;
+        [NonSerialized] readonly List<Tuple<string, Type, string, float>> curves = new List<Tuple<string, Type, string, float>>();
+
+        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+        {
+            Keyframe last = curve.keys[curve.keys.Length - 1];
+            curves.Add(Tuple.Create(relativePath, type, propertyName, last.value));
+            length = Math.Max(length, last.time);
+        }
+
+        internal void Apply(GameObject root)
+        {
+            foreach (var c in curves)
+            {
+                Transform t = c.Item1 == "" ? root.transform : root.transform.Find(c.Item1);
+                if (t == null) continue;
+                if (c.Item2 == typeof(GameObject) && c.Item3 == "m_IsActive") t.gameObject.SetActive(c.Item4 > 0.5f);
+                else if (c.Item2 == typeof(CanvasGroup) && c.Item3 == "m_Alpha") t.gameObject.GetComponent<CanvasGroup>().alpha = c.Item4;
+            }
+        }
+    }
     public class Font : Object { }
     public class Material : Object { }
 
@@ -118,6 +156,7 @@ namespace UnityEngine
         bool Play(AnimationClip c)
         {
             playingUntil = Time.time + (c != null ? c.length : 0f);
+            if (c != null) c.Apply(gameObject);
             return true;
         }
         public void Stop() { playingUntil = -1f; }
