@@ -36,6 +36,7 @@ public class CustomCaseOpeningPrepare : MonoBehaviour {
         countTag = SecuredData.toBase(customcs.id + "_count");
 
         // if first start - grab amount of cases
+        casesOnStart = 0;
         try {
             FreeSampleReceive freeSample = (FreeSampleReceive)customcs.FindReceiveOptionByType(ReceiveType.FREE_SAMPLE);
             if (freeSample != null) {
@@ -49,6 +50,7 @@ public class CustomCaseOpeningPrepare : MonoBehaviour {
         if (customcs.sideBanner == null) {
             transform.GetChild(6).gameObject.SetActive(false);
         } else {
+            transform.GetChild(6).gameObject.SetActive(true);
             transform.GetChild(6).GetComponent<Image>().sprite = customcs.sideBanner;
         }
         // set header name
@@ -141,6 +143,7 @@ public class CustomCaseOpeningPrepare : MonoBehaviour {
             transform.GetChild(4).GetChild(2).gameObject.SetActive(false);
             return;
         }
+        transform.GetChild(4).GetChild(2).gameObject.SetActive(true);
         string beauty = string.Empty;
         if (time.TotalSeconds > 0) {
             if ((int)time.TotalDays > 0) {

@@ -61,7 +61,7 @@ public class ReceiveOption {
     public string getTimeLeftString(int delay) {
         int timeLeft = delay * 60 - getTimeDifference(delay);
         TimeSpan estimatedTime = TimeSpan.FromMinutes(timeLeft);
-        string bound = estimatedTime.Hours + ":" + estimatedTime.Minutes.ToString("00");
+        string bound = (int)estimatedTime.TotalHours + ":" + estimatedTime.Minutes.ToString("00");
         return bound;
     }
 
@@ -318,7 +318,7 @@ public class CoinsReceive : ReceiveOption {
 
     public override void onButtonClick(ReceiveOptionUIManager uiOption) {
         RouletteManager manager = RouletteManager.getInstance();
-        if (manager.getCoins() > cost) {
+        if (manager.getCoins() >= cost) {
             manager.changeCoins(-cost);
             uiOption.transform.GetComponentInParent<CustomCaseOpeningPrepare>().addCases(1);
             AnalyticsWrapper.logEvent("caseBought_" + getParentCustomCase(uiOption).id);
