@@ -74,9 +74,13 @@ public static class Scene
         GameObject skinFrame = Prefab("SkinFrame", typeof(ItemFrame), typeof(SkinButton), typeof(Button));
         GameObject previewFrame = Prefab("PreviewFrame", typeof(ItemFrame));
         GameObject option = Prefab("ReceiveOption", typeof(ReceiveOptionUIManager));
-        Sub(option, "Description/Icon", typeof(XIconFont));
+        // The icon font's cheat sheet (tag: character) for the icons the receive options name.
+        XIconCheatSheet icons = new XIconCheatSheet { name = "IconFont" };
+        foreach (string icon in "fa-clock-o:f017 fa-plus-square:f0fe fa-download:f019 fa-video-camera:f03d fa-link:f0c1 fa-circle-o:f10c".Split(' '))
+            icons.m_IconData.Add(new XIcon { m_Tag = icon.Split(':')[0], m_Unicode = ((char)Convert.ToInt32(icon.Split(':')[1], 16)).ToString() });
+        Sub(option, "Description/Icon", typeof(XIconFont)).GetComponent<XIconFont>().m_CheatSheet = icons;
         Sub(option, "Button/Content/Text");
-        Sub(option, "Button/Content/Icon", typeof(XIconFont));
+        Sub(option, "Button/Content/Icon", typeof(XIconFont)).GetComponent<XIconFont>().m_CheatSheet = icons;
 
         Obj("Canvas/Menu", typeof(MenuManager));
         Obj("Canvas/Menu/ProfileButton", typeof(Button));
