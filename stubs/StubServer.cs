@@ -145,8 +145,9 @@ public class StubServer {
     // ---- settings, promo codes, price lists ----
 
     string Settings(HttpListenerRequest req) {
-        return Read("settings.json")
-            .Replace("\"{now}\"", DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString())
+        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        return Regex.Replace(Read("settings.json"), "\"\\{now\\+(\\d+)\\}\"", m => (now + long.Parse(m.Groups[1].Value)).ToString()) // an end time from now
+            .Replace("\"{now}\"", now.ToString())
             .Replace("{today}", DateTime.Now.ToString("dd/MM")) // formatted as BannerOperator formats today
             .Replace("{ip}", req.RemoteEndPoint.Address.ToString());
     }
