@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's assets and the components that play them: Sprite, Texture2D (holds PNG bytes, no
-// pixels), AudioClip, AnimationClip, TextAsset, Font, Material, Resources (files under src/Resources), Animation,
+// pixels), AudioClip, AnimationClip, TextAsset, Font, Material, Resources (blank art), Animation,
 // AudioSource (a log line per sound), Camera, Canvas, CanvasGroup, RectTransform.
 using System;
 using System.Collections.Generic;
@@ -103,25 +103,16 @@ namespace UnityEngine
         public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(content); } }
     }
 
-    // Reads what the game keeps under src/Resources (copied beside the program). Images come back as sprites named by
-    // their path, texts as TextAssets.
+    // What the game loads from Resources is art (skin images, rank icons, bot avatars): each comes back as a blank
+    // placeholder named by its path.
     public static class Resources
     {
-        public static string Folder { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
-
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static Object Load(string path, Type type)
         {
-            string dir = Path.GetDirectoryName(Path.Combine(Folder, path));
-            string file = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(path) + ".*").FirstOrDefault() : null;
-            if (file == null) return null;
-            if (type == typeof(TextAsset) || file.EndsWith(".txt") || file.EndsWith(".json"))
-                return type.IsAssignableFrom(typeof(TextAsset)) ? new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) } : null;
-            Texture2D texture = new Texture2D { name = Path.GetFileName(path) };
-            texture.LoadImage(File.ReadAllBytes(file));
+            Texture2D texture = new Texture2D { name = path };
             if (type == typeof(Texture2D) || type == typeof(Texture)) return texture;
-            return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+            return type.IsAssignableFrom(typeof(Sprite)) ? Sprite.Create(texture, new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f)) : null;
         }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
     }
