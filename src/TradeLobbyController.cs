@@ -222,7 +222,7 @@ public class TradeLobbyController : MonoBehaviour {
 				PlayerPrefs.SetString(AppSettings.LAST_TRADE_PARTNERS_TAG, invitedNickPrefText);
 				SetLastConnectionsTexts(invitedNickPrefText);
 
-				TradeMatchMaker.GetInstance().CreateTradeRoom(PlayerPrefs.GetString(AppSettings.PLAYERID_TAG), roomPass);
+				TradeMatchMaker.GetInstance().CreateTradeRoom(PlayerPrefs.GetString(AppSettings.PLAYERNAME_TAG), roomPass);
 			}
 			else{
 				Debug.Log("[TradeLog] Send invite error: " + www.downloadHandler.text);
