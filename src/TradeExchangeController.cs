@@ -165,7 +165,7 @@ public class TradeExchangeController : MonoBehaviour
 
 		TabManager.getInstance ().openTab (TabManager.NEW_INVENTORY);
 
-		StartCoroutine (Disconnect ());
+		Inventory.getInstance ().StartCoroutine (Disconnect ()); // the exchange tab is closed by now
 	}
 
 	public void LeaveTrade ()
