@@ -219,7 +219,7 @@ public static class Scene
         FilterList(ni + "/filters/Weapon", Filter.WEAPON, "All", "Pistols", "Rifles", "Sniper Rifles", "SMGs", "Shotguns", "Machineguns",
             "Knives", "Gloves");
         FilterList(ni + "/filters/Quality", Filter.QUALITY, "All", "Gold", "Red", "Pink", "Purple", "Blue", "Light Blue", "White");
-        Obj(ni + "/filters/Reset", typeof(FilterReset));
+        Add<FilterReset>(ni + "/filters/Reset").text = Strings.CLEAR; // the label of the reset button (ItemsFilter.clearFilters)
         Add<SortButton>(ni + "/SortButton").eqSupplier = supplier;
         supplier.pagesTransform = Obj(ni + "/Pages").transform;
         Obj(ni + "/contracts", typeof(TradeupManager));
