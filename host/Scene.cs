@@ -223,6 +223,7 @@ public static class Scene
         Add<SortButton>(ni + "/SortButton").eqSupplier = supplier;
         supplier.pagesTransform = Obj(ni + "/Pages").transform;
         Obj(ni + "/contracts", typeof(TradeupManager));
+        Off(Obj(ni + "/contracts/Panel", typeof(TradeupModeController))); // child 0: shown while the contract holds skins
         Obj(ni + "/DepositButtonEQ");
         Obj(ni + "/DepositTip", typeof(DepositTip)); // closing it hides its parent's child 5/2
         // WeaponInspect's window is its own child 1, the panel.
