@@ -15,7 +15,7 @@ public class OpenCaseTests
     {
         HostRun host = new HostRun();
         string log = host.Run("wait 6", "call GameManager openTab 2", "wait 1", "click \"case_Spectrum 2 Case\"", "wait 1",
-            "show Canvas/Prepare/OpeningPrepare/3", "call OpeningPrepare startOpening", "wait 10.6", "show Canvas/Result/OpeningResult",
+            "show Canvas/Prepare/OpeningPrepare/3", "call OpeningPrepare startOpening", "wait 11.5", "show Canvas/Result/OpeningResult",
             "call OpeningResult save", "wait 0.5", "call GameManager openTab 16", "wait 1", "show Canvas/NewInventory/Counter");
         Match drop = Regex.Match(log, @"dropped: (.+?) \| (.+?) \| .*");
         Assert.True(drop.Success, log);
