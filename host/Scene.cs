@@ -223,10 +223,11 @@ public static class Scene
         FilterList(ni + "/filters/Weapon", Filter.WEAPON, "All", "Pistols", "Rifles", "Sniper Rifles", "SMGs", "Shotguns", "Machineguns",
             "Knives", "Gloves");
         FilterList(ni + "/filters/Quality", Filter.QUALITY, "All", "Gold", "Red", "Pink", "Purple", "Blue", "Light Blue", "White");
-        Obj(ni + "/filters/Reset", typeof(FilterReset));
+        Add<FilterReset>(ni + "/filters/Reset").text = Strings.CLEAR; // the label of the reset button (ItemsFilter.clearFilters)
         Add<SortButton>(ni + "/SortButton").eqSupplier = supplier;
         supplier.pagesTransform = Obj(ni + "/Pages").transform;
         Obj(ni + "/contracts", typeof(TradeupManager));
+        Off(Obj(ni + "/contracts/Panel", typeof(TradeupModeController))); // child 0: shown while the contract holds skins
         Obj(ni + "/DepositButtonEQ");
         Obj(ni + "/DepositTip", typeof(DepositTip)); // closing it hides its parent's child 5/2
         // WeaponInspect's window is its own child 1, the panel.
