@@ -243,6 +243,7 @@ public static class Scene
         daily.schedule = Enumerable.Range(1, 7).Select(i => Get<Image>("Canvas/DailyReward/Schedule/Day" + i)).ToArray();
         daily.crossPromo = promo;
         daily.SplashScreenAnimation = loading.GetComponent<Animation>();
+        daily.gift = Off(Obj("Canvas/DailyReward/Gift")); // shown when a reward is due
 
         GameObject gm = Obj("GameManager", typeof(TimeManager), typeof(WebQuery), typeof(ApiConnector), typeof(Translator), typeof(SocialWrapper),
             typeof(GooglePlayWrapper), typeof(FacebookAdsWrapper), typeof(Inventory), typeof(LevelSystem), typeof(StatsManager), typeof(CaseManager),

@@ -54,7 +54,7 @@ public class AES {
 				{
 					using (var cryptoStream = new CryptoStream (memoryStream, decryptor, CryptoStreamMode.Read))
 					{
-						decryptedLength = cryptoStream.Read (decryptedBytes, 0, decryptedBytes.Length);
+						decryptedLength = cryptoStream.ReadAtLeast (decryptedBytes, decryptedBytes.Length, false);
 					}
 				}
 			}

@@ -142,10 +142,10 @@ public class DailyRewardController : MonoBehaviour
 					showDailyReward = false;
 				}
 				else if ((NetworkTime.GetInstance ().GetDateTime ().DayOfYear - parsedDateTime.DayOfYear == 1) ||
-				    (NetworkTime.GetInstance ().GetDateTime ().DayOfYear - parsedDateTime.DayOfYear == -365) ||
-				    (NetworkTime.GetInstance ().GetDateTime ().DayOfYear - parsedDateTime.DayOfYear == -366)) {
-					// Reached when today is one day after the last claim by DayOfYear, with
-					// differences of -365 and -366 also accepted. The stored slot is resumed, and
+				    (NetworkTime.GetInstance ().GetDateTime ().DayOfYear - parsedDateTime.DayOfYear == -364) ||
+				    (NetworkTime.GetInstance ().GetDateTime ().DayOfYear - parsedDateTime.DayOfYear == -365)) {
+					// Reached when today is one day after the last claim by DayOfYear, or 1 January
+					// after 31 December (-364, or -365 after a leap year). The stored slot is resumed, and
 					// the streak counter and record are raised.
 					showDailyReward = true;
 					CurrentRewardIndex = rewardIndex; //Continue the series
