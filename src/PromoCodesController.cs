@@ -191,6 +191,7 @@ public class PromoCodesController : MonoBehaviour
             if (inv.LoadSkinsFromBackup(Social.localUser.id))
             {
                 InfoToast.showToast("Skins recovery successful!", 3);
+                if (!serverCode) { string[] usage = serializedCodeUsages.Split('_'); usage[AndroidPromoCodes.IndexOf(code)] = "1"; serializedCodeUsages = string.Join("_", usage); }
                 PlayerPrefs.SetString(recoveryTag, serializedCodeUsages);
             }
             else InfoToast.showToast("Sorry, there are no skins backuped for this account.", 3);
