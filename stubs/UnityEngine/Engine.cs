@@ -357,6 +357,7 @@ namespace UnityEngine
                 if (!moved) { co.stack.Pop(); continue; }
                 object y = top.Current;
                 if (y is IEnumerator && !(y is CustomYieldInstruction)) { co.stack.Push((IEnumerator)y); continue; }
+                if (y is CustomYieldInstruction && !((CustomYieldInstruction)y).keepWaiting) continue; // as in Unity: no wait when already met
                 co.waiting = y;
                 if (y is WaitForSeconds) co.resumeAt = Time.time + ((WaitForSeconds)y).seconds;
                 if (y is WaitForSecondsRealtime) co.resumeAt = Time.unscaledTime + ((WaitForSecondsRealtime)y).waitTime;
