@@ -669,6 +669,7 @@ public class Inventory : MonoBehaviour
     public IEnumerator ParseServerEQ(string wwwText)
     {
         Debug.Log("[CloudSync] ParseServerEQ enter with parameter (wwwText): " + wwwText);
+        yield return new WaitUntil(SkinsRegistration.isReady); // the skin codes of the EQ string
 
         // Usuwam dane z playerprefs, aby później ew. wysłać poprzedni EQ
         PlayerPrefs.DeleteKey(AppSettings.EQDATA_TAG);
