@@ -323,9 +323,11 @@ public class AppManager : MonoBehaviour {
             if(value == 0)
             {
                 Inventory eq = Inventory.getInstance();
-                string pathBackup = eq.GetEqPath().Replace("eq.save", "eq_backup.save");
+                string id = "_" + PlayerPrefs.GetString(AppSettings.PLAYERID_TAG); // Inventory.ClearSkins keeps a backup per account
+                string pathBackup = eq.GetEqPath().Replace("eq.save", "eq_backup" + id + ".save");
                 if (System.IO.File.Exists(pathBackup))
                 {
+                    eq.ClearSkins();
                     //delete cloud eq
                     System.IO.File.Delete(eq.GetEqPath());
                     //move backup to eq
@@ -333,22 +335,21 @@ public class AppManager : MonoBehaviour {
                     //delete backup
                     System.IO.File.Delete(pathBackup);
 
-                    eq.ClearSkins();
                     eq.loadFromFile();
 
                     //level system
-                    LevelSystem.getInstance().setExp(PlayerPrefs.GetInt("Exp_backup", 0));
-                    PlayerPrefs.DeleteKey("Exp_backup");
+                    LevelSystem.getInstance().setExp(PlayerPrefs.GetInt("Exp_backup" + id, 0));
+                    PlayerPrefs.DeleteKey("Exp_backup" + id);
                     LevelSystem.getInstance().setCurrentLevel();
 
                     //coins
-                    RouletteManager.getInstance().setCoins(PlayerPrefs.GetInt("Coins_backup", 0));
-                    PlayerPrefs.DeleteKey("Coins_backup");
+                    RouletteManager.getInstance().setCoins(PlayerPrefs.GetInt("Coins_backup" + id, 0));
+                    PlayerPrefs.DeleteKey("Coins_backup" + id);
 
                     //cases
                     MysteryOpeningPrepare.ClearCases();
-                    MysteryOpeningPrepare.addCases(PlayerPrefs.GetInt("Cases_backup", 0));
-                    PlayerPrefs.DeleteKey("Cases_backup");
+                    MysteryOpeningPrepare.addCases(PlayerPrefs.GetInt("Cases_backup" + id, 0));
+                    PlayerPrefs.DeleteKey("Cases_backup" + id);
                 }               
             }         
         }

@@ -36,7 +36,7 @@ public class CloudSync : MonoBehaviour {
 		if(PlayerPrefs.GetString(AppSettings.PLAYERID_TAG) != playerID) { //probably new login
 			if(PlayerPrefs.HasKey(AppSettings.PLAYERID_TAG)) { //probably account change
 				//clear old account data
-				Inventory.getInstance().ClearSkins(false);
+				Inventory.getInstance().ClearSkins(true, PlayerPrefs.GetString(AppSettings.PLAYERID_TAG));
 				RouletteManager.getInstance().setCoinsFromCloud(0);
 				MysteryOpeningPrepare.ClearCasesFromCloud();
 				LevelSystem.getInstance().setExpFromCloud(0);
