@@ -164,6 +164,8 @@ public static class Scene
         Obj("Canvas/Profile", typeof(ProfileTabOperator));
         token.ProfileTabNickText = Get<Text>("Canvas/Profile/Nick");
         token.setNickPopup = Window("Canvas/SetNickPopup").GetComponent<MenuWindow>();
+        token.setNickInput = Get<InputField>("Canvas/SetNickPopup/Panel/NickInput");
+        token.setNickButton = Get<Button>("Canvas/SetNickPopup/Panel/SetNickButton"); // its tap: CloudSync's SetNickButton
 
         // Roulette: each bet label's parent holds the FlashingElement ball that marks the colour as chosen.
         RouletteMenu roulette = Add<RouletteMenu>("Canvas/Roulette");

@@ -36,7 +36,7 @@ public class CustomProfile
 				nick = defaultNick;
 			}
 		}
-		return SocialWrapper.getInstance().getNick();
+		return PlayerPrefs.HasKey(AppSettings.PLAYERNAME_TAG) ? SocialWrapper.getInstance().getNick() : nick;
 	}
 	
 	public void setNick(string nick) {

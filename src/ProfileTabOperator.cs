@@ -66,6 +66,8 @@ public class ProfileTabOperator : MonoBehaviour
 	{
 		TabManager.getInstance ().openTab (TabManager.MENU);
 		if (Social.localUser.authenticated) {
+			MobileNativeDialog dialog = new MobileNativeDialog (translator.getTranslation (Strings.LOGOUT), translator.getTranslation (Strings.LOGOUT_CONFIRM), translator.getTranslation (Strings.YES), translator.getTranslation (Strings.NO));
+			dialog.OnComplete += logoutDialogCallback;
 		} else {
 			socialWrapper.Authenticate ();
 		}
