@@ -109,7 +109,7 @@ public class TabManager : MonoBehaviour {
                 }
 
                 print("Opened tab: " + openedTab);
-                if (openedTab == OPTIONS || openedTab == CASES || openedTab == OPTIONS|| openedTab == PROFILE || openedTab == EXCHANGE_COINS)
+                if (openedTab == OPTIONS || openedTab == CASES || openedTab == ROULETTE || openedTab == CRASH || openedTab == TRADE_LOBBY || openedTab == PROFILE || openedTab == EXCHANGE_COINS)
                 {
                     openTab(MENU);
                 }
