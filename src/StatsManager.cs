@@ -94,7 +94,7 @@ public class StatsManager : MonoBehaviour {
 		PlayerPrefs.Save();
 
 				
-				if(skin.getSkinRarity() <= SkinRarity.VIOLET){
+				if(skin.getSkinRarity() < SkinRarity.VIOLET){
 					levelsystem.addExp(1);
 				}
 				else if(skin.getSkinRarity() == SkinRarity.VIOLET){
