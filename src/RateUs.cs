@@ -108,7 +108,7 @@ public class RateUs
 	public void playerRespond(int id, PoqXert.MessageBox.DialogResult btn)
 	{
 		PoqXert.MessageBox.MsgBox.Close();
-		if(btn == PoqXert.MessageBox.DialogResult.OK)
+		if(btn == PoqXert.MessageBox.DialogResult.YES)
 		{
 			setState(RateState.RATED);
 			Debug.Log("Result- rated");
