@@ -68,6 +68,10 @@ public static class Scene
         Obj("ScreenshotShareManager", typeof(NativeShare));
         CrossPromotionModuleController promo = Add<CrossPromotionModuleController>("CrossPromotion");
         Obj("CrossPromotion/Image", typeof(Image)); // the promoted image
+        Off(Obj("CrossPromotion/Panel")); // child 1, shown by AdvertIn (the default clip) and hidden by AdvertOut
+        Animation advert = Get<Animation>("CrossPromotion");
+        advert.clip = Clip("AdvertIn", "Panel", true);
+        advert.AddClip(Clip("AdvertOut", "Panel", false), "AdvertOut");
 
         foreach (string tab in Tabs) Off(Obj("Canvas/" + tab.Split(':')[1]));
 
@@ -241,6 +245,7 @@ public static class Scene
         // Over every tab (the back key closes the first open window in the Canvas).
         InfoBox infoBox = Add<InfoBox>("Canvas/InfoBox");
         Off(Obj("Canvas/InfoBox/Panel"));
+        Get<Animation>("Canvas/InfoBox").clip = Clip("OUT", "Panel", false); // hide(false) plays it
         DailyRewardController daily = Add<DailyRewardController>("Canvas/DailyReward");
         daily.schedule = Enumerable.Range(1, 7).Select(i => Get<Image>("Canvas/DailyReward/Schedule/Day" + i)).ToArray();
         daily.crossPromo = promo;
@@ -255,6 +260,11 @@ public static class Scene
         foreach (string tab in Tabs)
             typeof(TabManager).GetField(tab.Split(':')[0]).SetValue(tabs, Obj("Canvas/" + tab.Split(':')[1]));
         tabs.loadingCanvas = loading;
+        // The options' toggles, wired to StatsManager as their inspector would be, each with a translated label.
+        StatsManager statsManager = gm.GetComponent<StatsManager>();
+        statsManager.soundtoggle = Toggle("Canvas/Options/Sound", Strings.SOUND, statsManager.setSound);
+        statsManager.animationToggle = Toggle("Canvas/Options/Animation", Strings.OPTIONS_INVENTORY_ANIMATIONS, statsManager.setAnimation);
+        statsManager.notificationsToggle = Toggle("Canvas/Options/Notifications", Strings.NOTIFICATIONS, statsManager.setNotifications);
         Translator translator = gm.GetComponent<Translator>();
         translator.langAssets = new List<TextAsset> { Data("Languages/English.txt"), Data("Languages/Polish.txt") };
         gm.GetComponent<SocialWrapper>().translator = mystery.translator = translator;
@@ -336,6 +346,14 @@ public static class Scene
         Obj(path + "/List/Item", typeof(EventTrigger)).GetComponent<EventTrigger>().triggers.Add(new EventTrigger.Entry());
         list.items = titles.Select((t, i) => new ListItem { title = t, id = i }).ToArray();
         return list;
+    }
+
+    static Toggle Toggle(string path, Strings label, UnityEngine.Events.UnityAction<bool> changed)
+    {
+        Obj(path + "/Label", typeof(Text), typeof(TextTranslator)).GetComponent<TextTranslator>().enumString = label;
+        Toggle toggle = Get<Toggle>(path);
+        toggle.onValueChanged.AddListener(changed);
+        return toggle;
     }
 
     static void FilterList(string path, Filter type, params string[] titles)
