@@ -114,6 +114,7 @@ public class AppManager : MonoBehaviour {
     {
         BannerOperator.getInstance().setReady(false);
         NetworkSettingsState = true;
+        SkinsRegistration.startRegistration();
     }
 
     IEnumerator query(Dictionary<string, object> json)

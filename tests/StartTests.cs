@@ -19,10 +19,13 @@ public class StartTests
     public void OfflineTheSettingsFailAndTheGameStillStarts()
     {
         HostRun host = new HostRun();
+        host.Run("wait 6", "call GameManager openTab 2", "wait 1", "click \"case_Spectrum 2 Case\"", "wait 1",
+            "call OpeningPrepare startOpening", "wait 11.5", "call OpeningResult save", "wait 0.5");
         host.Settings["GAME_OFFLINE"] = "1";
         string log = host.Run("wait 6", "show Canvas/Menu");
         Assert.Contains("Query fail. Internet is not available.", log);
         Assert.Contains("Error during CustomCase download!", log);
+        Assert.Contains("Creating backup ", log); // the kept skin's backup waits for the skin codes, given out offline too
         Assert.DoesNotContain("[SETTINGS] Downloaded", log);
         Assert.Contains("Menu: MenuManager", log);
         Assert.DoesNotContain("[Exception]", log);
