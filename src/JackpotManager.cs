@@ -141,7 +141,7 @@ public class JackpotManager : MonoBehaviour {
                 {
                     // endingPhase keeps a second coroutine from starting on later ticks; reset
                     // clears it.
-                    if (getSkinsCount() >= 19 && !endingPhase)
+                    if (getSkinsCount() >= 18 && !endingPhase)
                     {
                         print("Jackpot: ending phase");
                         endingPhase = true;
@@ -378,7 +378,7 @@ public class JackpotManager : MonoBehaviour {
     }
 
 	/// <summary>
-	/// Checks run in order: already joined, offline (which returns to the menu), pool full, more
+	/// Checks run in order: already joined, offline (which returns to the menu), pool full or closing, more
 	/// than 6 deposited items (rejected without a message), and a deposit below the minimum bet.
 	/// </summary>
 	public void joinToPool(){
@@ -390,7 +390,7 @@ public class JackpotManager : MonoBehaviour {
             return;
 		}
 
-		if (getSkinsCount()>=25) {
+		if (getSkinsCount()>=25 || endingPhase) {
 			InfoToast.showToast (Translator.getInstance ().getTranslation (Strings.JACKPOT_POOL_FULL), 2);
 			return;
 		}
