@@ -216,9 +216,7 @@ public class RouletteMenu : MonoBehaviour
         {
             InfoToast.showToast(Translator.getInstance().getTranslation(Strings.OFFLINE_WARNING), 3);
             roulette.changeCoins(betRed + betBlack + betGreen);
-            betRed = 0;
-            betBlack = 0;
-            betGreen = 0;
+            refresh();
             TabManager.getInstance().openTab(TabManager.MENU);
             return;
         }
