@@ -45,7 +45,7 @@ public class CrashController : MonoBehaviour {
             InfoToast.showToast(Translator.getInstance().getTranslation(Strings.OFFLINE_WARNING), 3f);
 
             // get your money back if you've placed bet
-            if (BetPlaced) { RouletteManager.getInstance().changeCoins(currentBet); }
+            if (BetPlaced) { CancelBet(); }
 
             TabManager.getInstance().openTab(TabManager.MENU);
 
