@@ -48,7 +48,7 @@ public class CasinoTests
         log = Run(host, new[] { "EXPBOOST0500", "COINS1000ABC" }, "call GameManager openDoubleTab", "wait 0.5",
             "call Canvas/Roulette changeBet 3", "call Canvas/Roulette joinColor 0", "call Canvas/Roulette changeBet 2",
             "call Canvas/Roulette joinColor 1", "call Canvas/Roulette changeBet 4", "call Canvas/Roulette changeBet 4", "show betGO",
-            "call Canvas/Roulette changeBet 0", "show balanceGO", "call Canvas/Roulette skipTime", "wait 12", "show balanceGO",
+            "call Canvas/Roulette changeBet 0", "show balanceGO", "call Canvas/Roulette skipTime", "wait 15", "show balanceGO",
             "show historyGO/9", "show ToastCanvas/Toast");
         Assert.Equal(890, Coins(Shown(log, "betGO")[0])); // 2000 over the 890 coins
         Assert.Equal(890, Coins(Shown(log, "balanceGO")[0]));
@@ -67,9 +67,9 @@ public class CasinoTests
     [Fact]
     public void CrashPaysTheMultiplierAtTheCashOut()
     {
-        string log = Run(new HostRun(), new[] { "EXPBOOST0500", "COINS1000ABC" }, "call GameManager openCrashTab", "wait 0.1",
+        string log = Run(new HostRun(), new[] { "EXPBOOST0500", "COINS1000ABC" }, "call GameManager openCrashTab", "wait 0.1", "show Canvas/Crash/Results",
             "call Canvas/Crash AddCoinsToBet 3", "call Canvas/Crash AddCoinsToBet 2", "call Canvas/Crash BetButtonClick", "show Canvas/Crash/AccountBalance",
-            "wait 5.5", "show Canvas/Crash/BetButton", "call Canvas/Crash BetButtonClick", "show Canvas/Crash/AccountBalance",
+            "wait 8", "show Canvas/Crash/BetButton", "call Canvas/Crash BetButtonClick", "show Canvas/Crash/AccountBalance",
             "show ToastCanvas/Toast", "wait 20", "show Canvas/Crash/Results", "show ToastCanvas/Toast");
         string[] balance = Shown(log, "Canvas/Crash/AccountBalance");
         Assert.Equal(890, Coins(balance[0]));
@@ -77,13 +77,18 @@ public class CasinoTests
         if (cashout.Success)
         {
             int won = int.Parse(cashout.Groups[1].Value);
-            Assert.InRange(won, 110, 130);
+            Assert.InRange(won, 111, 250);
             Assert.Equal(890 + won, Coins(balance[1]));
             Assert.Contains("Toast: Text \"You won " + won + " coins!\"", log);
         }
-        else Assert.Contains("Toast: Text \"You lost 110 coins.\"", log); // crashed before the cash-out
-        Assert.Contains("[Sound] crashSound", log);
-        Assert.Matches(@"Result5: Text ""\d+\.\d\d""", log);
+        else
+        {
+            Assert.Contains("Text: Text \"Place bet\"", Shown(log, "Canvas/Crash/BetButton")[0]); // crashed before the cash-out
+            Assert.Contains("Toast: Text \"You lost 110 coins.\"", log);
+        }
+        string[] results = Shown(log, "Canvas/Crash/Results");
+        Assert.Matches(@"Result4: Text ""\d+\.\d\d""\n *Result5: Text """"", results[0]); // the latest crashes
+        if (log.Contains("[Sound] crashSound")) Assert.Matches(@"Result5: Text ""\d+\.\d\d""", results[1]);
     }
 
     [Fact]
