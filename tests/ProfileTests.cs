@@ -21,7 +21,7 @@ public class ProfileTests
         Assert.Contains("\"is_new\":true}", log);
         Assert.Contains("Nick: Text \"Player1\"", log);
         Assert.Contains("Avatar: Image 'https://images.playgames.example/player1/s150-ns/photo.png'", log);
-        Assert.Contains("RankIcon: Image '1'", log);
+        Assert.Contains("RankIcon: Image 'ranks/1'", log);
         Assert.Contains("ExpInfo: Text \"0/30 XP\"", log);
         Assert.Contains("Toast: Text \"Silver I\"", log);
         Assert.Contains("Message: Text \"Do you really want to sign out?\"", log);
