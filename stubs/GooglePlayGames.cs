@@ -73,7 +73,7 @@ namespace GooglePlayGames
         public void GetStats(Action<CommonStatusCodes, PlayerStats> callback)
         {
             bool signedIn = authenticated;
-            SocialFrames.Later(() => callback(signedIn ? CommonStatusCodes.Success : CommonStatusCodes.SignInRequired,
+            Engine.Later(1, () => callback(signedIn ? CommonStatusCodes.Success : CommonStatusCodes.SignInRequired,
                 new PlayerStats { DaysSinceLastPlayed = signedIn ? 0 : -1 }));
         }
     }

@@ -17,31 +17,16 @@ namespace Heyzap
         public static void Start(string publisher_id, int options) { Console.WriteLine("[Ad] started"); }
         public static void ShowMediationTestSuite() { Console.WriteLine("[Ad] mediation test suite shown"); }
 
-        static readonly List<KeyValuePair<int, Action>> due = new List<KeyValuePair<int, Action>>();
-
-        static HeyzapAds()
-        {
-            Engine.OnFrame += () =>
-            {
-                List<KeyValuePair<int, Action>> now = due.FindAll(d => d.Key <= Time.frameCount);
-                due.RemoveAll(d => d.Key <= Time.frameCount);
-                foreach (var d in now)
-                    try { d.Value(); } catch (Exception e) { Debug.LogException(e); }
-            };
-            Engine.OnReset += () => due.Clear();
-        }
-
         // Tells a display listener each state in turn, one frame after another, starting on the next frame.
         internal static void Play(Action<string, string> listener, string tag, params string[] states)
         {
             for (int i = 0; i < states.Length; i++)
             {
                 string state = states[i];
-                Later(i + 1, () => listener?.Invoke(state, tag));
+                Engine.Later(i + 1, () => listener?.Invoke(state, tag));
             }
         }
 
-        internal static void Later(int frames, Action action) { due.Add(new KeyValuePair<int, Action>(Time.frameCount + frames, action)); }
     }
 
     public class HZShowOptions
@@ -161,14 +146,14 @@ namespace Heyzap
         {
             if (Application.internetReachability == NetworkReachability.NotReachable)
             {
-                HeyzapAds.Later(1, () => errorListener?.Invoke("no internet connection"));
+                Engine.Later(1, () => errorListener?.Invoke("no internet connection"));
                 return;
             }
             float delta = earned;
             earned = 0;
             if (delta > 0) transactions++;
             string transaction = transactions > 0 ? "T" + transactions : "";
-            HeyzapAds.Later(1, () => responseListener?.Invoke(new VirtualCurrencyResponse
+            Engine.Later(1, () => responseListener?.Invoke(new VirtualCurrencyResponse
                 { CurrencyID = currencyId, CurrencyName = currencyId, DeltaOfCurrency = delta, LatestTransactionID = transaction }));
         }
     }

@@ -35,8 +35,8 @@ public class NativePopup : MonoBehaviour
     internal static void Open(string kind, string title, string message, string[] results, string[] captions, Action<string> done)
     {
         GameObject g = new GameObject(kind);
-        AddText(g, "Title", title);
-        AddText(g, "Message", message);
+        PoqXert.MessageBox.MsgBox.AddText(g, "Title", title);
+        PoqXert.MessageBox.MsgBox.AddText(g, "Message", message);
         NativePopup popup = g.AddComponent<NativePopup>();
         popup.results = results;
         popup.captions = captions;
@@ -44,18 +44,9 @@ public class NativePopup : MonoBehaviour
         for (int i = 0; i < results.Length; i++)
         {
             string name = results[i];
-            AddText(g, name, captions[i]).gameObject.AddComponent<Button>().onClick.AddListener(() => popup.Press(name));
+            PoqXert.MessageBox.MsgBox.AddText(g, name, captions[i]).gameObject.AddComponent<Button>().onClick.AddListener(() => popup.Press(name));
         }
         Console.WriteLine("[" + kind + "] " + title + ": " + message + " [" + string.Join(", ", captions) + "]");
-    }
-
-    static Text AddText(GameObject parent, string name, string text)
-    {
-        GameObject g = new GameObject(name);
-        g.transform.SetParent(parent.transform, false);
-        Text t = g.AddComponent<Text>();
-        t.text = text ?? "";
-        return t;
     }
 
     public void Press(string button)

@@ -74,7 +74,8 @@ namespace PoqXert.MessageBox
             Console.WriteLine("[MsgBox] " + title + ": " + message + " [" + string.Join(", ", captions) + "]");
         }
 
-        static Text AddText(GameObject parent, string name, string text)
+        // A child holding a text (the title, the message, a button caption); the native popups show theirs the same way.
+        internal static Text AddText(GameObject parent, string name, string text)
         {
             GameObject g = new GameObject(name);
             g.transform.SetParent(parent.transform, false);

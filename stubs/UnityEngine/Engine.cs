@@ -17,6 +17,7 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<Invocation> invocations = new List<Invocation>();
         static readonly List<KeyValuePair<Object, float>> doomed = new List<KeyValuePair<Object, float>>();
+        static readonly List<KeyValuePair<int, Action>> later = new List<KeyValuePair<int, Action>>();
         static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         static readonly Stopwatch clock = new Stopwatch();
         static int orderCounter;
@@ -27,6 +28,9 @@ namespace UnityEngine
         // Stand-ins that work over time (tweens, dialogs, animations) run here once a frame, and reset with the scene.
         public static event Action OnFrame;
         public static event Action OnReset;
+
+        // What a stand-in answers on a later frame, as a service's answer arrives: run that many frames on.
+        public static void Later(int frames, Action action) { later.Add(new KeyValuePair<int, Action>(Time.frameCount + frames, action)); }
 
         internal static int NextOrder() { return ++orderCounter; }
         internal static void Register(GameObject g) { objects.Add(g); }
@@ -72,6 +76,11 @@ namespace UnityEngine
             }
             StepCoroutines(false);
             foreach (MonoBehaviour m in behaviours.ToList()) if (m.started && m.isActiveAndEnabled && !m.destroyed) Message(m, "LateUpdate");
+            foreach (var l in later.Where(l => l.Key <= Time.frameCount).ToList())
+            {
+                later.Remove(l);
+                try { l.Value(); } catch (Exception e) { Debug.LogException(e); }
+            }
             OnFrame?.Invoke();
             StepCoroutines(true);
             foreach (var d in doomed.ToList())
@@ -89,7 +98,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
-            objects.Clear(); behaviours.Clear(); coroutines.Clear(); invocations.Clear(); doomed.Clear();
+            objects.Clear(); behaviours.Clear(); coroutines.Clear(); invocations.Clear(); doomed.Clear(); later.Clear();
             Started = false; QuitRequested = false;
             Time.time = Time.unscaledTime = 0; Time.timeScale = 1; Time.frameCount = 0;
             PlayerPrefs.Reload();

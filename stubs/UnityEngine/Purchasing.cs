@@ -96,22 +96,8 @@ namespace UnityEngine.Purchasing
 
         // Non-consumables paid for in this process (only ever when PaidForTests was set).
         static readonly HashSet<string> owned = new HashSet<string>();
-        static readonly List<KeyValuePair<int, Action>> due = new List<KeyValuePair<int, Action>>();
         static int transactions;
 
-        static UnityPurchasing()
-        {
-            Engine.OnFrame += () =>
-            {
-                List<KeyValuePair<int, Action>> now = due.FindAll(d => d.Key < Time.frameCount);
-                due.RemoveAll(d => d.Key < Time.frameCount);
-                foreach (var d in now)
-                    try { d.Value(); } catch (Exception e) { Debug.LogException(e); }
-            };
-            Engine.OnReset += () => due.Clear();
-        }
-
-        static void Later(Action action) { due.Add(new KeyValuePair<int, Action>(Time.frameCount, action)); }
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
@@ -128,7 +114,7 @@ namespace UnityEngine.Purchasing
                 });
             }
             Console.WriteLine("[Store] initialized with " + store.products.all.Count + " products");
-            Later(() => listener.OnInitialized(store, store));
+            Engine.Later(1, () => listener.OnInitialized(store, store));
         }
 
         static string Receipt(string id, string transaction)
@@ -151,12 +137,12 @@ namespace UnityEngine.Purchasing
                 Console.WriteLine("[Store] purchase " + product.definition.id + ": " + (failure == null ? "paid" : failure.ToString()));
                 if (failure != null)
                 {
-                    Later(() => listener.OnPurchaseFailed(product, failure.Value));
+                    Engine.Later(1, () => listener.OnPurchaseFailed(product, failure.Value));
                     return;
                 }
                 product.receipt = Receipt(product.definition.id, "T" + (++transactions));
                 if (product.definition.type == ProductType.NonConsumable) owned.Add(product.definition.id);
-                Later(() => listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product }));
+                Engine.Later(1, () => listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product }));
             }
 
             public T GetExtension<T>() where T : IStoreExtension { return this is T ? (T)(object)this : default(T); }
@@ -165,7 +151,7 @@ namespace UnityEngine.Purchasing
             public void RestoreTransactions(Action<bool> callback)
             {
                 Console.WriteLine("[Store] restore: " + products.all.Count(p => p.hasReceipt) + " owned");
-                Later(() =>
+                Engine.Later(1, () =>
                 {
                     callback?.Invoke(true);
                     foreach (Product p in products.all.Where(p => p.hasReceipt && p.definition.type == ProductType.NonConsumable))

@@ -79,31 +79,11 @@ namespace UnityEngine.SocialPlatforms
         {
             bool ok = user.authenticated;
             Console.WriteLine("[Social] " + what + (ok ? "" : " (not signed in)"));
-            SocialFrames.Later(() => callback?.Invoke(ok));
+            Engine.Later(1, () => callback?.Invoke(ok));
         }
 
         public void ShowAchievementsUI() { Console.WriteLine("[Social] achievements UI"); }
         public void ShowLeaderboardUI() { Console.WriteLine("[Social] leaderboard UI"); }
-    }
-
-    // Runs callbacks on a later frame than the call, as a service's answer arrives; dropped when the scene resets.
-    internal static class SocialFrames
-    {
-        static readonly List<KeyValuePair<int, Action>> due = new List<KeyValuePair<int, Action>>();
-
-        static SocialFrames()
-        {
-            Engine.OnFrame += () =>
-            {
-                List<KeyValuePair<int, Action>> now = due.FindAll(d => d.Key < Time.frameCount);
-                due.RemoveAll(d => d.Key < Time.frameCount);
-                foreach (var d in now)
-                    try { d.Value(); } catch (Exception e) { Debug.LogException(e); }
-            };
-            Engine.OnReset += () => due.Clear();
-        }
-
-        public static void Later(Action action) { due.Add(new KeyValuePair<int, Action>(Time.frameCount, action)); }
     }
 }
 
@@ -126,7 +106,7 @@ namespace UnityEngine.SocialPlatforms.Impl
         public void Authenticate(Action<bool> callback)
         {
             string player = Application.Setting("GAME_PLAYER", "player1").Trim();
-            SocialFrames.Later(() =>
+            Engine.Later(1, () =>
             {
                 if (player.Length > 0)
                 {
