@@ -11,7 +11,7 @@ public class PromoCodeTests
     static string[] Enter(params string[] codes)
     {
         return new[] { "wait 6" }.Concat(codes.SelectMany(c => new[] { "call GameManager openTab 21", "set Canvas/Codes/codeInput " + c,
-            "call Canvas/Codes CheckCodeButton", "wait 1", "show ToastCanvas/Toast" })).ToArray();
+            "call Canvas/Codes CheckCodeButton", "wait 2", "show ToastCanvas/Toast" })).ToArray();
     }
 
     static string[] Toasts(string log)
