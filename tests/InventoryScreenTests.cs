@@ -66,10 +66,7 @@ public class InventoryScreenTests
 
     static InventorySupplierUpgraded Open(params Skin[] skins)
     {
-        Stage.Fresh();
-        Scene.Build();
-        Engine.StartScene();
-        Engine.Frame();
+        Stage.Start();
         foreach (Skin s in skins) Inventory.getInstance().addSkin(s);
         TabManager.getInstance().openTab(TabManager.NEW_INVENTORY);
         Engine.Frame();

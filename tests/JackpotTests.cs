@@ -198,9 +198,7 @@ public static class CasinoScene
 
     public static void Start()
     {
-        Stage.Fresh();
-        Scene.Build();
-        Engine.StartScene();
+        Stage.Start();
         Run(3);
         Log.Clear();
     }

@@ -122,12 +122,10 @@ public class MysteryStoreAdsTests
         Assert.Equal(1, MysteryOpeningPrepare.getCasesCount());
     }
 
-    // The host's scene in this process, offline (no server stand-in: the settings fail as with no connection).
+    // The host's scene in this process, given half a second.
     internal static void StartScene()
     {
-        Stage.Fresh();
-        Scene.Build();
-        Engine.StartScene();
+        Stage.Start();
         Frames(0.5f);
     }
 

@@ -37,18 +37,10 @@ public class OpenCaseTests
         Assert.True(SecuredData.getSecuredData("xp") > 0);
     }
 
-    static void StartScene()
-    {
-        Stage.Fresh();
-        Scene.Build();
-        Engine.StartScene();
-        Engine.Frame();
-    }
-
     [Fact]
     public void EveryTierTheReelDrawsIsFilledAndEveryCaseOpens()
     {
-        StartScene();
+        Stage.Start();
         // The tiers OpeningManager.startOpening asks of a souvenir package (its random* methods), of the mystery case and
         // of the others; the knife tier comes from KnivesManager.
         Dictionary<string, int> lowest = new Dictionary<string, int> { { "cobblestone", 0 }, { "overpass", 0 }, { "dust2", 0 },
@@ -106,7 +98,7 @@ public class OpenCaseTests
     [Fact]
     public void ADropCountsItsRarityAndGivesXpByRarity()
     {
-        StartScene();
+        Stage.Start();
         int[] xp = { 1, 1, 1, 3, 5, 15, 40 };
         foreach (SkinRarity r in Enum.GetValues(typeof(SkinRarity)))
         {
@@ -120,7 +112,7 @@ public class OpenCaseTests
     [Fact]
     public void AFullInventoryWarnsBeforeOpeningAndHidesTheSaveButton()
     {
-        StartScene();
+        Stage.Start();
         int limit = Inventory.limit;
         try
         {

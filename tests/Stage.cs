@@ -16,6 +16,15 @@ public static class Stage
         Environment.SetEnvironmentVariable("GAME_DATA", Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N")));
     }
 
+    // The host's whole scene in this process, without the server stand-in, so the settings fail as with no connection.
+    public static void Start()
+    {
+        Fresh();
+        Scene.Build();
+        Engine.StartScene();
+        Engine.Frame();
+    }
+
     public static Case LoadCase(string shortName, KnifeType knives = KnifeType.NO_KNIVES, bool souvenir = false)
     {
         if (GameObject.Find("GameManager") == null) new GameObject("GameManager", typeof(CaseManager));

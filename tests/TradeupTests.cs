@@ -49,14 +49,6 @@ public class TradeupTests
         Assert.Equal(1, PlayerPrefs.GetInt("contracts_created"));
     }
 
-    static void StartScene()
-    {
-        Stage.Fresh();
-        Scene.Build();
-        Engine.StartScene();
-        Engine.Frame();
-    }
-
     static void Open(params Skin[] skins)
     {
         foreach (Skin s in skins) Inventory.getInstance().addSkin(s);
@@ -94,7 +86,7 @@ public class TradeupTests
     [Fact]
     public void TheNewSkinIsOfTheNextTierFromTheCaseOfOneOfTheTen()
     {
-        StartScene();
+        Stage.Start();
         Skin[] ten = Copies("spectrum2", SkinRarity.BLUE, 5, true).Concat(Copies("hydra", SkinRarity.BLUE, 5, true)).ToArray();
         foreach (Skin s in ten) s.setCondition(SkinCondition.FACTORY_NEW);
         Open(ten);
@@ -115,7 +107,7 @@ public class TradeupTests
     [Fact]
     public void MixedSkinsAndFewerThanTenAreRefused()
     {
-        StartScene();
+        Stage.Start();
         Skin[] blue = Copies("spectrum2", SkinRarity.BLUE, 2), stattrak = Copies("spectrum2", SkinRarity.BLUE, 1, true);
         Skin[] violet = Copies("spectrum2", SkinRarity.VIOLET, 1);
         Open(blue.Concat(stattrak).Concat(violet).ToArray());
@@ -141,7 +133,7 @@ public class TradeupTests
     [Fact]
     public void TenSkinsOfTheTopTierTellThePlayerThereIsNoHigherTier()
     {
-        StartScene();
+        Stage.Start();
         Skin[] red = Copies("spectrum2", SkinRarity.RED, 10);
         Open(red);
         AddFromInspector(red[0]);
