@@ -21,7 +21,7 @@ public class CustomCasesTests
             Regex.Matches(log, "Creating custom case:(.*)").Select(m => m.Groups[1].Value.Trim()));
         Assert.Contains("Text \"FREE DAILY\"", log);
         Assert.Contains("You have <color=#e8ebf0>1</color> Mystery Cases", log);
-        Assert.Matches(@"dropped: (AWP \| Worm God|M4A1-S \| Bright Water|AK-47 \| Redline|★ Karambit \| Fade) \|", log);
+        Assert.Matches(@"dropped: (AWP \| Worm God|M4A1-S \| Bright Water|AK-47 \| Redline|Karambit \| Fade) \|", log);
         Assert.Contains("[Answers] opened_custom_daily", log);
         Assert.DoesNotContain("[Exception]", log);
     }

@@ -14,13 +14,14 @@ using Xunit;
 public class MysteryStoreAdsTests
 {
     [Fact]
-    public void TheAdRewardsThenCoolsDownAnUnpaidPurchaseAddsNothingAndTheHouseBannerShows()
+    public void TheAdRewardsThenCoolsDownTheOfferWallRewardsAnUnpaidPurchaseAddsNothingAndTheHouseBannerShows()
     {
         HostRun host = new HostRun();
         string log = host.Run("wait 6", "call GameManager openTab 2", "wait 1", "click \"case_Mystery Case\"", "wait 1",
             "call MysteryOpeningPrepare showAd", "wait 1", "show MysteryOpeningPrepare/cantWatchContent",
             "call MysteryOpeningPrepare showAd", "wait 1", "show ToastCanvas/Toast",
             "call MysteryOpeningPrepare buyProduct 10", "call GameManager removeAds", "wait 1", "show ToastCanvas/Toast",
+            "call GameManager ShowOfferWall", "call GameManager CheckForVirtualCurrencyReward", "wait 1", "show ToastCanvas/Toast",
             "show MysteryOpeningPrepare/0", "call GameManager openTab 0", "wait 1", "show bannerAd", "call bannerAd customAdClick");
         // A new account holds 1 case; the ad adds the settings' 1, then the 15 minutes cooldown refuses the next ad.
         Assert.Single(Regex.Matches(log, @"\[Ad\] incentivized shown mystery"));
@@ -28,7 +29,9 @@ public class MysteryStoreAdsTests
         Assert.Contains("Toast: Text \"Next reward in\"", log);
         Assert.Contains("[Store] purchase remove_ads: PaymentDeclined", log);
         Assert.Contains("Toast: Text \"The purchase failed.\"", log);
-        Assert.EndsWith("You have <color=#e8ebf0>2</color> Mystery Cases\"", Regex.Matches(log, "You have .* Mystery Cases\"")[^1].Value);
+        // One offer done on the offer wall gives a Mystery Case.
+        Assert.Contains("Toast: Text \"You received 1 Mystery Cases!\"", log);
+        Assert.EndsWith("You have <color=#e8ebf0>3</color> Mystery Cases\"", Regex.Matches(log, "You have .* Mystery Cases\"")[^1].Value);
         Assert.DoesNotContain("SHOW_ADS", File.ReadAllText(host.File("playerprefs.json")));
         Assert.Contains("bannerAd: BannerOperator, Image 'https://img.settings.example/banners/today_320x50.png'", log);
         Assert.Contains("[OpenURL] https://links.settings.example/banner-today", log);
