@@ -8,7 +8,7 @@ public class AES {
 	{
 		var savedKey = Encoding.UTF8.GetBytes (key);
 		var savedIV = Encoding.UTF8.GetBytes (iv);
-		var originalBytes = Encoding.ASCII.GetBytes (originalStr);
+		var originalBytes = Encoding.UTF8.GetBytes (originalStr);
 		var encryptedBytes = new byte[0]{};
 		using (var memoryStream = new MemoryStream (originalBytes.Length)) 
 		{
@@ -59,7 +59,7 @@ public class AES {
 				}
 			}
 		}
-		var decryptedStr = Encoding.ASCII.GetString (decryptedBytes, 0, decryptedLength);
+		var decryptedStr = Encoding.UTF8.GetString (decryptedBytes, 0, decryptedLength);
 		return decryptedStr;
 	}
 

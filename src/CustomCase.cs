@@ -58,7 +58,8 @@ public class CustomCase
         foreach(var skin in skins)
         {
             added += skin.chances;
-            chances.Add(added, skin);
+            if (!chances.ContainsKey(added))
+                chances.Add(added, skin);
         }
 
         downloadImages();

@@ -16,6 +16,7 @@ public class CustomCaseOptionsCreator : MonoBehaviour {
     }
 
     private IEnumerator prepareOption() {
+        displayCoins = false;
         int childs = window.transform.childCount;
         for (int i = 0; i < childs; i++) {
             Destroy(window.transform.GetChild(i).gameObject);

@@ -146,11 +146,12 @@ public class DailyRewardController : MonoBehaviour
 				    (NetworkTime.GetInstance ().GetDateTime ().DayOfYear - parsedDateTime.DayOfYear == -365)) {
 					// Reached when today is one day after the last claim by DayOfYear, or 1 January
 					// after 31 December (-364, or -365 after a leap year). The stored slot is resumed, and
-					// the streak counter and record are raised.
+					// the streak counter and record are raised once for that claim, not on each session.
 					showDailyReward = true;
 					CurrentRewardIndex = rewardIndex; //Continue the series
 					//Series counting
-					int seriesCounter = PlayerPrefs.GetInt ("DailyRewardSerieCounter", 0) + 1;
+					int seriesCounter = PlayerPrefs.GetInt ("DailyRewardSerieCounter", 0) + (PlayerPrefs.GetString ("DailyRewardSerieCounted") == LatestRewardIssued ? 0 : 1);
+					PlayerPrefs.SetString ("DailyRewardSerieCounted", LatestRewardIssued);
 					PlayerPrefs.SetInt ("DailyRewardSerieCounter", seriesCounter);
 					if (seriesCounter > PlayerPrefs.GetInt ("DailyRewardSerieRecord", 0)) {
 						PlayerPrefs.SetInt ("DailyRewardSerieRecord", seriesCounter);

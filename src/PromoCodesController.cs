@@ -103,6 +103,7 @@ public class PromoCodesController : MonoBehaviour
         if (!string.IsNullOrEmpty(respond.error))
         {
             print("[PromoCodes] Error downloading: " + respond.error);
+            InfoToast.showToast(trans.getTranslation(Strings.PROMOCODES_REQUESTS_ERROR), 3);
         }
         else
         {
@@ -206,8 +207,8 @@ public class PromoCodesController : MonoBehaviour
 
         RijndaelManaged RijnDel = new RijndaelManaged();
         RijnDel.Mode = CipherMode.CBC;
-        RijnDel.Key = System.Text.Encoding.UTF8.GetBytes(key);
         RijnDel.KeySize = 256;
+        RijnDel.Key = System.Text.Encoding.UTF8.GetBytes(key);
         RijnDel.IV = System.Text.Encoding.UTF8.GetBytes("1234567890123456");
         RijnDel.Padding = PaddingMode.Zeros;
 

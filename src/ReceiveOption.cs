@@ -47,7 +47,7 @@ public class ReceiveOption {
         DateTime oldDate;
         if (!DateTime.TryParse(savedDate, out oldDate)) {
             Debug.LogError("Failed to parse daily custom case date");
-            return 0;
+            return delay * 60 + 1;
         }
         TimeSpan difference = TimeManager.getInstance().getTime().Subtract(oldDate);
         return Convert.ToInt32(difference.TotalMinutes);

@@ -102,7 +102,7 @@ public class CustomCasesTests
     public void TheDrawFollowsTheFractionalChances()
     {
         Stage.Fresh();
-        float[] chances = { 60f, 30f, 9.5f, 0.5f };
+        float[] chances = { 60f, 30f, 0f, 9.5f, 0.5f }; // a skin of no chance is never drawn
         List<Skin> skins = chances.Select((c, i) => new Skin("AWP", "Skin" + i, 3, c)).ToList();
         CustomCase cs = new CustomCase("Draw", "draw", "", "", "", DateTime.Now, "", "", false, true, "", "", "", skins);
         UnityEngine.Random.InitState(7);

@@ -147,6 +147,8 @@ public class RankAndOptionsRulesTests
             Fresh().checkForRate();
             GameObject.Find("MSG(Clone)").SendMessage("Press", answer.Item1);
             Assert.Equal(answer.Item2, PlayerPrefs.GetInt("rateState"));
+            RateUs.getInstance().checkForRate(); // answered: not asked again this session
+            Assert.Null(GameObject.Find("MSG(Clone)"));
         }
         Fresh().checkForRate(); // rated: never again
         Assert.Null(GameObject.Find("MSG(Clone)"));
