@@ -85,10 +85,9 @@ public class AppManager : MonoBehaviour {
 
         ApiConnector api = ApiConnector.getInstance();
         yield return new WaitUntil(() => api.QueryCompleted == true);
-        if (api.DownloadedJson.Length > 0)
+        var dict = MiniJSON.Json.Deserialize(api.DownloadedJson) as Dictionary<string, object>;
+        if (dict != null)
         {
-            var dict = MiniJSON.Json.Deserialize(api.DownloadedJson) as Dictionary<string, object>;
-
             respond(dict);
             //unlock custom cases
             CustomCasesManager.getInstance().AnalyzeResponse(dict);

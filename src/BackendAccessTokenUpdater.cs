@@ -31,13 +31,14 @@ public class BackendAccessTokenUpdater : MonoBehaviour {
     }
 
     IEnumerator ActivateToken(string sig, string ts, string pubkeyurl, string salt) {
+        bool logoutFirst = deactivatingNow; // only a logout called before this login is waited for
 
         if (Application.internetReachability == NetworkReachability.NotReachable) {
             InfoToast.showToast("Error with loading EQ from server, check Your internet connection!", 1f);
         }
 
         yield return new WaitWhile (() => {
-            return deactivatingNow || Application.internetReachability == NetworkReachability.NotReachable;
+            return (logoutFirst && deactivatingNow) || Application.internetReachability == NetworkReachability.NotReachable;
         });
 
         string url = AppSettings.ACCESS_TOKEN_ACTIVATE_URL;
@@ -47,7 +48,7 @@ public class BackendAccessTokenUpdater : MonoBehaviour {
             url += "?playerID=" + PlayerPrefs.GetString(AppSettings.PLAYERID_TAG);
         }
 
-        url += "&platform=" + (Application.platform == RuntimePlatform.IPhonePlayer ? "1" : "0");
+        url += (url.Contains("?") ? "&" : "?") + "platform=" + (Application.platform == RuntimePlatform.IPhonePlayer ? "1" : "0");
         url += "&deviceuuid=" + SystemInfo.deviceUniqueIdentifier;
         url += "&version=" + Application.version;
 
@@ -110,13 +111,14 @@ public class BackendAccessTokenUpdater : MonoBehaviour {
     }
 
     IEnumerator DeactivateToken(string currentPlayerID, string currentToken) {
+        bool loginFirst = activatingNow; // only a login called before this logout is waited for
 
         if (Application.internetReachability == NetworkReachability.NotReachable) {
             InfoToast.showToast("Error with loading EQ from server, check Your internet connection!", 1f);
         }
 
         yield return new WaitWhile(() => {
-            return activatingNow || Application.internetReachability == NetworkReachability.NotReachable;
+            return (loginFirst && activatingNow) || Application.internetReachability == NetworkReachability.NotReachable;
         });
 
         string url = AppSettings.ACCESS_TOKEN_DEACTIVATE_URL + "?playerID=" + currentPlayerID + "&access_token=" + currentToken;

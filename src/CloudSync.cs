@@ -92,8 +92,7 @@ public class CloudSync : MonoBehaviour {
 				localEQ = Inventory.DecompressString(PlayerPrefs.GetString(AppSettings.EQDATA_TAG));
 			} catch (Exception ex) {
 				Debug.Log("[CloudSync] ChangeData() - decompress exception: " + ex.StackTrace);
-				PlayerPrefs.DeleteKey(AppSettings.EQDATA_TAG);
-				PlayerPrefs.DeleteKey(AppSettings.DATA_TAG);
+				PlayerPrefs.DeleteKey(AppSettings.CLOUD_EQ_STATE);
 				StartCoroutine(ChangeData());
 				yield break;
 			}
@@ -147,7 +146,6 @@ public class CloudSync : MonoBehaviour {
 			if(!string.IsNullOrEmpty(AppSettings.oneSignalUserId) && !onesignalAlreadySent) {
 				print("Sending additional onesignal info");
 				form.AddField("onesignalid", AppSettings.oneSignalUserId);
-				onesignalAlreadySent = true;
 			}
 		}
 		//perform post
@@ -171,7 +169,7 @@ public class CloudSync : MonoBehaviour {
 				}
 			}
 			yield return www.Send();
-			if(www.responseCode != 401 && www.isError) {
+			if(www.responseCode != 401 && (www.isError || www.responseCode != 200)) {
 				Debug.LogError("[CloudSync]"+ (changeEQ ? "Changing" : "Sending") + " data error: " + www.error);
 				if(www.downloadHandler.text.Contains("invalid token")) {
 					Debug.Log("[CloudSync] Invalid token. ReAuthenticating user.");
@@ -186,6 +184,7 @@ public class CloudSync : MonoBehaviour {
 			} else {
 				Debug.Log("[CloudSync] " + (changeEQ ? "Changing" : "Sending") + " data response: "+ www.downloadHandler.text);
 				if(www.responseCode == 200) { //everything looks fine
+					onesignalAlreadySent |= !changeEQ && !string.IsNullOrEmpty(AppSettings.oneSignalUserId);
 					PlayerPrefs.SetString(AppSettings.CLOUD_EQ_STATE, PlayerPrefs.GetString(AppSettings.EQDATA_TAG));
 					PlayerPrefs.DeleteKey(AppSettings.EQDATA_TAG);
 					PlayerPrefs.DeleteKey(AppSettings.DATA_TAG);
@@ -239,7 +238,7 @@ public class CloudSync : MonoBehaviour {
 			Debug.Log("[CloudSync] getEQ\nURL: " + www.url + 
 			          "\nHeaders\nToken " + "[hidden]" + "\nCookie1: " + www.GetRequestHeader("Cookie1"));
 			yield return www.Send();
-			if(www.responseCode != 401 && www.isError) {
+			if(www.responseCode != 401 && (www.isError || www.responseCode != 200)) {
 				Debug.LogError("[CloudSync] Getting data error: " + www.error);
 				if(www.downloadHandler != null) {
 					Debug.Log("Answer is " + www.downloadHandler.text);

@@ -21,6 +21,7 @@ public class CustomProfileIOSTab : MonoBehaviour
 
 	void OnEnable()
 	{
+		profile = CustomProfile.getInstance();
 		if(PlayerPrefs.HasKey(AppSettings.PLAYERNAME_TAG))
 		{
 			nickInput.text = PlayerPrefs.GetString(AppSettings.PLAYERNAME_TAG);

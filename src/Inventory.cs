@@ -43,6 +43,7 @@ public class Inventory : MonoBehaviour
         if (PlayerPrefs.HasKey(emergencyPathLabel))
         {
             path = Application.persistentDataPath + "/eq.save";
+            backupPath = Application.persistentDataPath + "/backup/eq.save";
             Debug.LogWarning("Using emergency path");
         }
         else if(Application.isEditor)
@@ -182,9 +183,11 @@ public class Inventory : MonoBehaviour
         try
         {
             BinaryFormatter bf = new BinaryFormatter();
-            FileStream file = File.Create(path);
-            bf.Serialize(file, skins);
-            file.Close();
+            using (FileStream file = File.Create(path))
+            {
+                bf.Serialize(file, skins);
+                file.Close();
+            }
         }
         catch (System.IO.IsolatedStorage.IsolatedStorageException e)
         {
@@ -193,9 +196,11 @@ public class Inventory : MonoBehaviour
             PlayerPrefs.SetString(emergencyPathLabel, path);
             PlayerPrefs.Save();
             BinaryFormatter bf = new BinaryFormatter();
-            FileStream file = File.Create(path);
-            bf.Serialize(file, skins);
-            file.Close();
+            using (FileStream file = File.Create(path))
+            {
+                bf.Serialize(file, skins);
+                file.Close();
+            }
         }
     }
 
@@ -532,9 +537,11 @@ public class Inventory : MonoBehaviour
                 Debug.Log("[SkinsBackup] " + skins.Count + " skins saved to backup file: " + backupPath );
 
                 BinaryFormatter bf = new BinaryFormatter();
-                FileStream file = File.Create(backupPath);
-                bf.Serialize(file, skins);
-                file.Close();
+                using (FileStream file = File.Create(backupPath))
+                {
+                    bf.Serialize(file, skins);
+                    file.Close();
+                }
             }
 
             if (PlayerPrefs.GetInt("Exp_backup_" + GoogleID, 0) < LevelSystem.getInstance().getExp())
@@ -822,7 +829,8 @@ public class Inventory : MonoBehaviour
             memoryStream.Position = 0;
             using (var gZipStream = new GZipStream(memoryStream, CompressionMode.Decompress))
             {
-                gZipStream.Read(buffer, 0, buffer.Length);
+                int read = 0, n;
+                while (read < buffer.Length && (n = gZipStream.Read(buffer, read, buffer.Length - read)) > 0) read += n;
             }
 
             return Encoding.ASCII.GetString(buffer);

@@ -80,10 +80,11 @@ public class SocialWrapper : MonoBehaviour
 	{
 		if(Social.localUser.authenticated && !cachedAchievements.Contains(achId))
 		{
+			cachedAchievements.Add(achId);
 			Social.ReportProgress(achId, 100.0, success =>
 			{
+				if(!success) cachedAchievements.Remove(achId);
 			});
-			cachedAchievements.Add(achId);
 		}
 	}
 
@@ -134,8 +135,8 @@ public class SocialWrapper : MonoBehaviour
 		}
 		else
 		{
-			MobileNativeMessage msg = new MobileNativeMessage(translator.getTranslation(Strings.NOT_LOGGED_IN),
-						translator.getTranslation(Strings.ERROR));
+			MobileNativeMessage msg = new MobileNativeMessage(translator.getTranslation(Strings.ERROR),
+						translator.getTranslation(Strings.NOT_LOGGED_IN));
 		}
 	}
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -101,5 +102,63 @@ public class AccountBackupTests
         Assert.Equal(120, LevelSystem.getInstance().getExp());
         Assert.Equal(300, RouletteManager.getInstance().getCoins());
         Assert.Equal(4, MysteryOpeningPrepare.getCasesCount());
+    }
+
+    // A phone with the cloud save's objects and GAME_SERVER set to server (plus a path, if given).
+    static CloudSync Phone(StubServer server, string path = "")
+    {
+        Stage.Fresh();
+        Environment.SetEnvironmentVariable("GAME_SERVER", server.Url + path);
+        GameObject gm = new GameObject("GameManager", typeof(Inventory), typeof(LevelSystem));
+        gm.AddComponent<Translator>().langAssets = new List<TextAsset> { Scene.Data("Languages/English.txt") };
+        CloudSync cloud = new GameObject("CloudSync", typeof(CloudSync), typeof(BackendAccessTokenUpdater)).GetComponent<CloudSync>();
+        Engine.StartScene();
+        return cloud;
+    }
+
+    [Fact]
+    public void AnAccountSwitchSignsTheOldAccountOutAndTheNewOneIn()
+    {
+        StubServer server = StubServer.Start();
+        try
+        {
+            CloudSync cloud = Phone(server);
+            cloud.SocialMediumVerificationCallback("alice", "alice", "", "", "");
+            MysteryStoreAdsTests.Frames(1f);
+            Assert.NotEqual("", PlayerPrefs.GetString(AppSettings.TOKEN_TAG));
+            Environment.SetEnvironmentVariable("GAME_OFFLINE", "1"); // the switch while offline, then the connection is back
+            cloud.SocialMediumVerificationCallback("bob", "bob", "", "", "");
+            MysteryStoreAdsTests.Frames(0.2f);
+            Environment.SetEnvironmentVariable("GAME_OFFLINE", null);
+            MysteryStoreAdsTests.Frames(1f);
+            Assert.NotEqual("", PlayerPrefs.GetString(AppSettings.TOKEN_TAG));
+        }
+        finally { Environment.SetEnvironmentVariable("GAME_OFFLINE", null); Environment.SetEnvironmentVariable("GAME_SERVER", null); server.Stop(); }
+    }
+
+    // A server error (500) neither loses the unsent changes nor counts as the cloud save's load; an unreadable
+    // stored cloud state gives way to a full send.
+    [Fact]
+    public void AServerErrorKeepsTheUnsentChangesAndLeavesTheLoadToDo()
+    {
+        StubServer server = StubServer.Start();
+        try
+        {
+            CloudSync cloud = Phone(server, "/testing/status.php?code=500&");
+            PlayerPrefs.SetString(AppSettings.PLAYERID_TAG, "alice");
+            PlayerPrefs.SetString(AppSettings.TOKEN_TAG, "token");
+            PlayerPrefs.SetInt(AppSettings.GET_DATA_SUCCESS_TAG, 1);
+            PlayerPrefs.SetString(AppSettings.CLOUD_EQ_STATE, "=2A1b2");
+            PlayerPrefs.SetString(AppSettings.EQDATA_TAG, Inventory.CompressString("A1b2C3d4"));
+            MysteryStoreAdsTests.Frames(1f);
+            Assert.False(PlayerPrefs.HasKey(AppSettings.CLOUD_EQ_STATE));
+            Assert.True(PlayerPrefs.HasKey(AppSettings.EQDATA_TAG));
+
+            PlayerPrefs.DeleteKey(AppSettings.GET_DATA_SUCCESS_TAG);
+            cloud.SocialMediumVerificationCallback("alice", "alice", "", "", "");
+            MysteryStoreAdsTests.Frames(1.5f);
+            Assert.False(PlayerPrefs.HasKey(AppSettings.GET_DATA_SUCCESS_TAG));
+        }
+        finally { Environment.SetEnvironmentVariable("GAME_SERVER", null); server.Stop(); }
     }
 }

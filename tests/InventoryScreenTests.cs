@@ -74,6 +74,23 @@ public class InventoryScreenTests
     }
 
     [Fact]
+    public void OnTheEmergencyPathTheFirstStartStillLoadsAndKeepsABackup()
+    {
+        Stage.Fresh();
+        Case c = Stage.LoadCase("chroma3");
+        Inventory inv = GameObject.Find("GameManager").AddComponent<Inventory>();
+        Engine.StartScene();
+        inv.addSkin(new Skin(c.getSkins()[0]));
+        PlayerPrefs.SetString("emergencyPath", inv.GetEqPath());
+        PlayerPrefs.Save();
+        Engine.Reset();
+        inv = new GameObject("GameManager").AddComponent<Inventory>();
+        Engine.StartScene();
+        Assert.Single(inv.getSkins());
+        Assert.Equal(1, PlayerPrefs.GetInt("newsystembackupdone3"));
+    }
+
+    [Fact]
     public void PagesHoldItemsOnPageSkinsAndStopAtBothEnds()
     {
         InventorySupplierUpgraded supplier = Open(Enumerable.Range(0, 21).Select(i => Make("AK-47", SkinRarity.BLUE)).ToArray());

@@ -9,9 +9,12 @@ public class ProfileTests
         phone.Settings["GAME_PLAYER"] = "";
         string log = phone.Run("wait 6", "show ToastCanvas/Toast", "call GameManager openTab 21", "set Canvas/Codes/codeInput SKINS4FREE01",
             "call Canvas/Codes CheckCodeButton", "wait 1", "call GameManager openTab 12", "wait 1", "set Canvas/CustomizeProfile/2/0 Freddy",
-            "call Canvas/CustomizeProfile saveChanges", "call GameManager openTab 14", "wait 1", "show Canvas/Profile/Nick");
+            "call Canvas/CustomizeProfile saveChanges", "call GameManager openTab 14", "wait 1", "show Canvas/Profile/Nick",
+            "call GameManager openTab 22", "wait 1", "show Canvas/CustomizeProfileIOS/nickInput");
         Assert.Contains("Toast: Text \"Could not sign in to Google Play Games.\"", log);
         Assert.Contains("Nick: Text \"Freddy\"", log);
+        Assert.Contains("nickInput: InputField \"Freddy\"", log); // the iOS tab, first opened
+        Assert.DoesNotContain("[Exception]", log);
 
         phone.Settings["GAME_PLAYER"] = "player1";
         log = phone.Run("wait 6", "call GameManager openTab 14", "wait 1", "show Canvas/Profile", "call Canvas/Profile showLevelName",

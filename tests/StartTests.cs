@@ -30,4 +30,20 @@ public class StartTests
         Assert.Contains("Menu: MenuManager", log);
         Assert.DoesNotContain("[Exception]", log);
     }
+
+    [Fact]
+    public void ASettingsAnswerThatIsNotJsonGoesTheWayOfAFailedQuery()
+    {
+        StubServer server = StubServer.Start();
+        try
+        {
+            HostRun host = new HostRun();
+            host.Settings["GAME_SERVER"] = server.Url + "/testing/status.php?code=200&"; // each answer: the text "status 200"
+            host.Settings["GAME_PLAYER"] = "";
+            string log = host.Run("wait 6");
+            Assert.Contains("Error during CustomCase download!", log);
+            Assert.DoesNotContain("[Exception]", log);
+        }
+        finally { server.Stop(); }
+    }
 }
