@@ -60,7 +60,7 @@ public class AchievementsManager
         }
 
         //dropped skins
-        if (!droppedSkins.Contains(skin.getID()))
+        if (!(droppedSkins + ",").Contains("," + skin.getID() + ","))
         {
             droppedSkins += "," + skin.getID();
 

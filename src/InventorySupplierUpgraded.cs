@@ -88,6 +88,11 @@ public class InventorySupplierUpgraded : MonoBehaviour
 
     void OnEnable()
     {
+        if (slideCorr != null) {
+            slideCorr = null;
+            GetComponentInParent<ScrollRect>().enabled = true;
+            transform.position = new Vector2(originalPos.x, transform.position.y);
+        }
         if (initialized) {
             if (transform.childCount != AppSettings.itemsOnPage) {
                 rebuildInventoryObjects();
@@ -370,7 +375,7 @@ public class InventorySupplierUpgraded : MonoBehaviour
 
         //Set each frame high to filling the skin panel
         RectTransform rect = transform.GetComponent<RectTransform>();
-        float v = (Mathf.CeilToInt(AppSettings.itemsOnPage / 5f) - 2) * -201;
+        float v = (Mathf.CeilToInt(lastUpdateItemsCount / 5f) - 2) * -201;
         rect.offsetMax = new Vector2(rect.offsetMax.x, 0);
         rect.offsetMin = new Vector2(rect.offsetMin.x, v);
         

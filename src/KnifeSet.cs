@@ -75,7 +75,7 @@ public class KnifeSet
                         || skinName.Contains("Tiger Tooth")
                         || skinName.Contains("Rust Coat")
                         || skinName.Contains("Ultraviolet")))
-                        return;
+                        continue;
                     string url = ((string)weapon["imgsrc"]).Replace("https://", "http://");
                     GameObject.Find("TestingObject").GetComponent<SkinDownloader>().download(url, s.getID());
                 }

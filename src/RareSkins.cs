@@ -61,10 +61,8 @@ public class RareSkins {
     public static float tryToGetPrice (Skin skin)
     {
         float price = RareSkinsLibrary.getInstance().getPrice(skin);
-        // The test is on the Skin's own stored price, not on the library result. When that stored
-        // price is positive, the library value is returned unchanged, and the table lookups below
-        // are skipped.
-        if (skin.getPrice() > 0)
+        // A positive library price is returned unchanged, and the table lookups below are skipped.
+        if (price > 0)
             return price;
         // Only a StatTrak factory-new AK-47 Fire Serpent reaches this branch. It gets 5000, the
         // same value as its jackpot list entry, and skips the tables.

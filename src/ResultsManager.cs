@@ -119,7 +119,6 @@ public class ResultsManager : MonoBehaviour
 	{
 		AnalyticsWrapper.logEvent ("shareClicked", (float)dropped.getSkinRarity ().GetHashCode ());
 		ShareDrop.getInstance().share(dropped);
-		AnalyticsWrapper.logEvent ("shareClicked", (float)dropped.getSkinRarity().GetHashCode());
 	}
 
 	public void checkForRare()

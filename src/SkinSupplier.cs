@@ -124,7 +124,7 @@ public class Skin {
             additional += chars[UnityEngine.Random.Range(0, chars.Length)];
         }
 
-        this.timestamp = dt.ToString("yyyyMMddHHmmssffff/" + additional);
+        this.timestamp = dt.ToString("yyyyMMddHHmmssffff") + "/" + additional;
     }
 
     public string getTimestamp() {
@@ -508,6 +508,7 @@ public class InventorySupplier : MonoBehaviour {
         foreach (string id in eq.toRemove) {
             if (GameObject.Find("skin_" + id) != null) {
                 GameObject skinObj = GameObject.Find("skin_" + id);
+                skinObj.transform.SetParent(null);
                 Destroy(skinObj);
                 print("First wave - Destroying skin " + id);
             }

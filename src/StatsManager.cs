@@ -122,7 +122,7 @@ public class StatsManager : MonoBehaviour {
             winOffset = getInt(jackpotsWon);
             SecuredData.setSecuredData(jackpotsWon, winOffset);
         }
-        int winCount = winOffset++;
+        int winCount = ++winOffset;
         SecuredData.increaseSecuredData(jackpotsWon);
         socialWrapper.postToLeaderboard("GPGS_LEADERBOARD_JACKPOT_WINS_ID", winCount);
         
@@ -164,7 +164,7 @@ public class StatsManager : MonoBehaviour {
             winOffset = getInt(doublesWon);
             SecuredData.setSecuredData(doublesWon, winOffset);
         }
-        int winCount = winOffset++;
+        int winCount = ++winOffset;
         SecuredData.increaseSecuredData(doublesWon);
         socialWrapper.postToLeaderboard("GPGS_LEADERBOARD_DOUBLE_WINS_ID", winCount);
     }

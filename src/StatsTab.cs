@@ -35,6 +35,7 @@ public class StatsTab : MonoBehaviour {
 
     public void insertStats()
     {
+        color = false;
         for (int i = 0; i < transform.GetChild(0).childCount; i++)
         {
             Destroy(transform.GetChild(0).GetChild(i).gameObject);

@@ -160,7 +160,7 @@ public class TestKit : MonoBehaviour {
 		for (int i = 0; i < length; i++)
 		{
 			if (i % 2 == 0)
-				rand = r.Next (0, 9).ToString ();
+				rand = r.Next (0, 10).ToString ();
 			else
 				rand = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPRQSTUVWXYZ"[r.Next (0, "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPRQSTUVWXYZ".Length)].ToString ();
 

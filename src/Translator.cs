@@ -172,6 +172,8 @@ public class Translator : MonoBehaviour
                         // is skipped.
                         continue;
                     }
+                    if (split.Length < 2)
+                        continue;
                     string translation = split[1].Replace("&n", "\n").Replace("=", ":");
                     strings.Add(str, translation);
                 }

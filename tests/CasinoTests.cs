@@ -175,6 +175,15 @@ public class CasinoRuleTests
     }
 
     [Fact]
+    public void TheLeaderboardsGetTheWinCountWithTheNewWin()
+    {
+        CasinoScene.Start();
+        StatsManager.getInstance().jackpotWinner(10);
+        StatsManager.getInstance().doubleWinner(10);
+        Assert.Equal(2, CasinoScene.Log.Count(l => l == "Updating score to 1"));
+    }
+
+    [Fact]
     public void TheCrashPointKeepsTheHouseEdge()
     {
         CasinoScene.Start();

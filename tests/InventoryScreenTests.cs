@@ -118,6 +118,40 @@ public class InventoryScreenTests
     }
 
     [Fact]
+    public void AnimatedSlidesFitTheLastPageAndWorkAgainAfterTheScreenCloses()
+    {
+        Stage.Start();
+        AppSettings.itemsOnPage = 20;
+        AppSettings.inventoryAnimation = true;
+        for (int i = 0; i < 25; i++) Inventory.getInstance().addSkin(Make("AK-47", SkinRarity.BLUE));
+        TabManager.getInstance().openTab(TabManager.NEW_INVENTORY);
+        Engine.Frame();
+        InventorySupplierUpgraded supplier = InventorySupplierUpgraded.getInstance();
+        GameObject screen = Engine.Find("Canvas/NewInventory", true);
+        supplier.nextPageButton();
+        screen.SetActive(false); // mid-slide
+        screen.SetActive(true);
+        Assert.True(supplier.GetComponentInParent<ScrollRect>().enabled);
+        supplier.nextPageButton();
+        for (int i = 0; i < 60; i++) Engine.Frame();
+        Assert.Equal("Page 2/2", supplier.pagesTransform.GetChild(0).GetComponent<Text>().text);
+        Assert.Equal(0f, supplier.GetComponent<RectTransform>().offsetMin.y); // five skins: the height of ten, as without the slide
+    }
+
+    [Fact]
+    public void TheOldListShowsASkinAddedAfterOneWasRemoved()
+    {
+        Skin removed = Make("AK-47", SkinRarity.BLUE), added = Make("AWP", SkinRarity.BLUE);
+        Open(removed);
+        Engine.Find("Canvas/Inventory", true).SetActive(true); // the old tab, which TabManager no longer opens
+        Engine.Frame();
+        Inventory.getInstance().removeSkin(removed);
+        Inventory.getInstance().addSkin(added);
+        GameObject.Find("Canvas/Inventory/Scroll/Skins").GetComponent<InventorySupplier>().supplySkins(false);
+        Assert.NotNull(GameObject.Find("skin_" + added.getUniqueID()));
+    }
+
+    [Fact]
     public void EachFilterKeepsOnlyItsSkins()
     {
         InventorySupplierUpgraded supplier = Open(Make("AK-47", SkinRarity.PINK, st: true), Make("AWP", SkinRarity.RED, souvenir: true),

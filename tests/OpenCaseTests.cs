@@ -80,6 +80,30 @@ public class OpenCaseTests
     }
 
     [Fact]
+    public void AKnifeSetDownloadingImagesStillListsEverySkin()
+    {
+        KnifeSet set = new KnifeSet { knifeName = "Bayonet", type = KnifeType.NORMAL, DOWNLOAD_IMAGES = true,
+            skinsRawInfo = new TextAsset("{\"weapons\":[{\"skin\":\"Blue Steel\",\"stashID\":\"461\"},{\"skin\":\"Night\",\"stashID\":\"467\"}]}") };
+        set.createList();
+        Assert.Equal(2, set.getSkins().Count);
+    }
+
+    [Fact]
+    public void ARarePriceIsTheLibraryPriceElseTheTablePrice()
+    {
+        RareSkins.initList();
+        var data = typeof(RareSkinsLibrary).GetField("data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        object old = data.GetValue(RareSkinsLibrary.getInstance());
+        data.SetValue(RareSkinsLibrary.getInstance(), MiniJSON.Json.Deserialize("{\"AK-47 | Redline (Field-Tested)\": 1450}"));
+        try
+        {
+            Assert.Equal(1450, RareSkins.tryToGetPrice(new Skin("AK-47", "Redline", SkinRarity.PINK)));
+            Assert.Equal(450, RareSkins.tryToGetPrice(new Skin("Karambit", "Fade", SkinRarity.GOLD, SkinCondition.FIELD_TESTED, false, false, "chroma3", 10)));
+        }
+        finally { data.SetValue(RareSkinsLibrary.getInstance(), old); }
+    }
+
+    [Fact]
     public void WearIsForcedForTheSkinsThatComeInFewWears()
     {
         Func<string, SkinCondition, Skin> worn = (name, c) => { Skin s = new Skin("AK-47", name); s.setCondition(c); return s; };
