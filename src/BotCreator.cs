@@ -53,7 +53,7 @@ public class BotCreator : MonoBehaviour {
         JackpotBot bot = new JackpotBot();
         processingBot = bot;
         string nick = nicks[Random.Range(0, nicks.Length)];
-        if (!jackpot.isNickAvailable(nick))
+        while (!jackpot.isNickAvailable(nick))
         {
             nick = nicks[Random.Range(0, nicks.Length)];
             print("This nick is already in usage. Choosing the new one.");

@@ -248,10 +248,11 @@ public class JackpotManager : MonoBehaviour {
 		int remaining = poolSize - getSkinsCount ();
 		List<JackpotBot> botsToAdd = new List<JackpotBot> ();
 		int counter = 0;
-		// Bots of 2 to 4 items are generated until the items added reach the remaining count, e.g.
-		// 7 remaining could become bots of 3 and 4.
+		// Bots of 2 to 4 items, never more than still remain, are generated until the items added
+		// reach the remaining count, e.g. 7 remaining could become bots of 3 and 4, 1 remaining a
+		// 1-item bot.
 		while (remaining>counter) {
-            JackpotBot bot = GetComponent<BotCreator>().generateBot(UnityEngine.Random.Range (2, 5));
+            JackpotBot bot = GetComponent<BotCreator>().generateBot(Mathf.Min(UnityEngine.Random.Range (2, 5), remaining - counter));
             counter += bot.skins.Count;
 			botsToAdd.Add (bot);
 		}

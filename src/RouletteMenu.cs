@@ -217,6 +217,8 @@ public class RouletteMenu : MonoBehaviour
             InfoToast.showToast(Translator.getInstance().getTranslation(Strings.OFFLINE_WARNING), 3);
             roulette.changeCoins(betRed + betBlack + betGreen);
             refresh();
+            timerGO.GetChild(2).gameObject.SetActive(true);
+            skipped = false;
             TabManager.getInstance().openTab(TabManager.MENU);
             return;
         }

@@ -44,7 +44,7 @@ public class TouchCamera : MonoBehaviour {
                 // converts pixels to world units. For example, size 5 at 1000 px is 0.01 per
                 // pixel, so a 100 px drag moves 1 unit. old minus new makes the content follow the
                 // finger.
-                Vector2 newPos = transform.position + transform.TransformDirection((oldTouchPositions[0].Value - tapPos) * GetComponent<Camera>().orthographicSize / GetComponent<Camera>().pixelHeight * 2f);
+                Vector3 newPos = transform.position + transform.TransformDirection((oldTouchPositions[0].Value - tapPos) * GetComponent<Camera>().orthographicSize / GetComponent<Camera>().pixelHeight * 2f);
                 // A move out of bounds is dropped on that axis rather than clamped to the limit.
                 if (Mathf.Abs(newPos.x) > maxX) {
                     newPos.x = transform.position.x;
@@ -78,7 +78,7 @@ public class TouchCamera : MonoBehaviour {
                 // old0+old1-screen equals twice the offset of the old midpoint from the screen
                 // centre. Multiplying by size/height turns it into world units, so the camera
                 // first moves onto the old pinch midpoint.
-                Vector2 newPos = transform.position + transform.TransformDirection(((oldTouchPositions[0] + oldTouchPositions[1] - screen) * GetComponent<Camera>().orthographicSize / screen.y).GetValueOrDefault());
+                Vector3 newPos = transform.position + transform.TransformDirection(((oldTouchPositions[0] + oldTouchPositions[1] - screen) * GetComponent<Camera>().orthographicSize / screen.y).GetValueOrDefault());
                 if (Mathf.Abs(newPos.x) > maxX) {
                     newPos.x = transform.position.x;
                 }
@@ -97,7 +97,7 @@ public class TouchCamera : MonoBehaviour {
 
                 // Steps back by the new midpoint offset at the new size, so the content under the
                 // fingers stays put while zooming and panning together.
-                Vector2 newPos2 = transform.position - transform.TransformDirection((newTouchPositions[0] + newTouchPositions[1] - screen) * GetComponent<Camera>().orthographicSize / screen.y);
+                Vector3 newPos2 = transform.position - transform.TransformDirection((newTouchPositions[0] + newTouchPositions[1] - screen) * GetComponent<Camera>().orthographicSize / screen.y);
                 if (Mathf.Abs(newPos2.x) > maxX) {
                     newPos2.x = transform.position.x;
                 }

@@ -192,7 +192,7 @@ public class TradeExchangeController : MonoBehaviour
 	{
 		yield return new WaitForSeconds (1); // wait one second for sending messages if needed
 		if (NetworkServer.active) {
-			yield return new WaitUntil (() => NetworkServer.connections.Count < 2 || NetworkServer.connections [1].isConnected);
+			yield return new WaitUntil (() => NetworkServer.connections.Count < 2 || NetworkServer.connections [1] == null || !NetworkServer.connections [1].isConnected);
 
 			NetworkManager.singleton.matchMaker.DestroyMatch (NetworkManager.singleton.matchInfo.networkId, 0, OnDisconnect);
 		} else {

@@ -83,12 +83,7 @@ public class TradeLobbyController : MonoBehaviour {
 
 	public void ClearPreviousInvitations(){
 		for(int i=1; i < invitationsScrollrectContent.transform.childCount; i++){
-			if(invitationsScrollrectContent.transform.GetChild(i).gameObject.activeSelf){
-				invitationsScrollrectContent.transform.GetChild(i).gameObject.SetActive(false);
-			}
-			else{
-				Destroy(invitationsScrollrectContent.transform.GetChild(i).gameObject);
-			}
+			Destroy(invitationsScrollrectContent.transform.GetChild(i).gameObject);
 			invitationsScrollrectContent.sizeDelta = new Vector2(invitationsScrollrectContent.sizeDelta.x, 0f);
 		}
 		invitations.Clear();

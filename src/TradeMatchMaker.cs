@@ -30,7 +30,7 @@ public class TradeMatchMaker : MonoBehaviour {
 
 	private void OnMatchCreate(bool success, string extendedInfo, MatchInfo matchInfo){
 		Debug.Log("OnMatchCreate\nsuccess: " + success + 
-					"\nnetID: " + matchInfo.networkId + 
+					"\nnetID: " + (matchInfo != null ? matchInfo.networkId.ToString() : "none") + 
 					"\n");
 		if (success) {
 			MatchInfo hostInfo = matchInfo;
@@ -39,7 +39,7 @@ public class TradeMatchMaker : MonoBehaviour {
 			StartCoroutine(WaitForClient(matchInfo));
 		}
 		else{
-			WaitForClientCancellation(0);
+			StartCoroutine(WaitForClientCancellation(0));
 		}
 	}
 
@@ -62,7 +62,8 @@ public class TradeMatchMaker : MonoBehaviour {
 		}
 		TradeWaitingPanel.Play("TradeWaitingOut");
 		yield return new WaitWhile(()=>TradeWaitingPanel.isPlaying);
-		NetworkManager.singleton.matchMaker.DestroyMatch(NetworkManager.singleton.matchInfo.networkId,0, OnMatchDestroy);
+		if(NetworkManager.singleton.matchInfo != null) // no match to destroy when its creation failed
+			NetworkManager.singleton.matchMaker.DestroyMatch(NetworkManager.singleton.matchInfo.networkId,0, OnMatchDestroy);
 		StopAllCoroutines();
 	}
 
@@ -103,7 +104,7 @@ public class TradeMatchMaker : MonoBehaviour {
 
 	private void OnMatchJoined(bool success, string extendedInfo, MatchInfo matchInfo){
 		Debug.Log("OnMatchJoined\nsuccess: " + success + 
-					"\nnetID: " + matchInfo.networkId + 
+					"\nnetID: " + (matchInfo != null ? matchInfo.networkId.ToString() : "none") + 
 					"\n");
 
 		joinMatchName = string.Empty;

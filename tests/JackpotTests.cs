@@ -186,6 +186,34 @@ public class JackpotRuleTests
         Assert.Single(CasinoScene.Log, l => l == "Staring Jackpot!");
         Assert.Contains(deposit, eq.getSkins());
     }
+
+    [Fact]
+    public void AJoinFillsThePoolToTwentyFiveWithBotsOfFreeNicks()
+    {
+        CasinoScene.Start();
+        JackpotItemsQuery.items.AddRange(Enumerable.Range(0, 50).Select(i => CasinoScene.Skin(4, true)));
+        JackpotItemsQuery.reserveSkins.Add(CasinoScene.Skin(15, true));
+        Inventory eq = Inventory.getInstance();
+        Skin deposit = CasinoScene.Skin(50, false);
+        eq.addSkin(deposit);
+        eq.addToJackpotList(deposit);
+        TabManager.getInstance().openTab(TabManager.JACKPOT);
+        CasinoScene.Run(0.1f);
+        JackpotManager jp = JackpotManager.getInstance();
+        BotCreator creator = jp.GetComponent<BotCreator>();
+        string[] nicks = (string[])typeof(BotCreator).GetField("nicks", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(creator);
+        jp.bots.Clear();
+        jp.bots.AddRange(nicks.Where(n => n != nicks[0]).Select(n => Bot(n))); // every nick but the first is in use
+        for (int i = 0; i < 5; i++) Assert.Equal(nicks[0], creator.generateBot(1).getNick());
+
+        jp.bots.Clear();
+        creator.resetReservedAvatars();
+        foreach (int n in new[] { 5, 5, 5, 4, 4 }) jp.addBot(Bot("Bot" + n, Enumerable.Repeat(4f, n).ToArray()));
+        jp.joinToPool(); // 24 items: one remains
+        CasinoScene.Run(20);
+        Assert.Equal(TabManager.JACKPOT_DRAW, TabManager.getInstance().getActiveTab());
+        Assert.Equal(25, jp.getSkinsCount());
+    }
 }
 
 // The whole scene in this process, without the server stand-in (so the settings fail), with game time run faster than

@@ -80,6 +80,7 @@ public class TradeTests
             // The rival joins the room the host makes for it, named after the host's nick, and trades two copies of
             // the host's skin (other wear and flags) for it.
             string hostDeposit = null, confirmed = null;
+            bool roomKept = false;
             Task partner = Task.Run(() =>
             {
                 for (int i = 0; i < 900 && rival.match == 0; i++, Thread.Sleep(100))
@@ -99,6 +100,9 @@ public class TradeTests
                 rival.Send(91, Inventory.CompressString(code + "00" + code + "41"));
                 rival.Send(95, "");
                 confirmed = rival.Receive(96);
+                Thread.Sleep(2000); // the host keeps the room until the rival leaves it
+                roomKept = Partner.Json(rival.Relay("list?filter=Trader1")).GetArrayLength() == 1;
+                rival.Relay("drop?match=" + rival.match + "&node=" + rival.node);
             });
 
             HostRun host = new HostRun();
@@ -106,21 +110,24 @@ public class TradeTests
             string log = host.Run("wait 6", "call GameManager openTradeLobbyTab", "show ToastCanvas/Toast",
                 "call GameManager openTab 2", "wait 1", "call \"case_Chroma Case\" prepareOpening", "wait 1",
                 "call OpeningPrepare startOpening", "wait 12", "call OpeningResult save", "wait 1",
-                "call GameManager openTab 19", "call Canvas/TradeLobby RefreshButton", "wait 2", "show Canvas/TradeLobby/Invitations",
+                "call GameManager openTab 19", "call Canvas/TradeLobby RefreshButton", "wait 2", "call Canvas/TradeLobby RefreshButton", "wait 2",
+                "show Canvas/TradeLobby/Invitations",
                 "set Canvas/TradeLobby/inviteNickInput Nobody", "call Canvas/TradeLobby InviteButton -1", "wait 1", "show ToastCanvas/Toast",
                 "set Canvas/TradeLobby/inviteNickInput Rival", "call Canvas/TradeLobby InviteButton -1", "wait 3", "show ToastCanvas/Toast",
                 "call GameManager openTab 20", "call Canvas/TradeExchange EditDepositButton", "wait 1", "click skin_0",
                 "call SkinInspect addToJackpot", "call GameManager inventoryBackPressed", "wait 4",
                 "show Canvas/TradeExchange/Remote", "call Canvas/TradeExchange SetReadyButtonCallback", "wait 1",
-                "call MSG(Clone) Press YES", "wait 3", "call GameManager openTab 16", "wait 1", "show Canvas/NewInventory/Scroll/skinPanel");
+                "call MSG(Clone) Press YES", "wait 4", "call GameManager openTab 16", "wait 1", "show Canvas/NewInventory/Scroll/skinPanel");
             await partner.WaitAsync(TimeSpan.FromSeconds(10));
 
             string[] toasts = Regex.Matches(log, "Toast: Text \"([^\"]*)\"").Select(m => m.Groups[1].Value).ToArray();
             Assert.Equal(new[] { "Closed beta testing stage. You don't have access.", "Player not found.",
                 "Closed beta testing stage. You don't have access." }, toasts);
             Assert.Matches("Invitation\\(Clone\\): Button\\n +GameObject: Text \"Rival\"", log);
+            Assert.Single(Regex.Matches(log, @"Invitation\(Clone\)")); // the first refresh's entry is gone
             Assert.NotNull(hostDeposit);
             Assert.NotNull(confirmed);
+            Assert.True(roomKept);
             Assert.Equal(2, Regex.Matches(log, "^ +Skin\\(Clone\\)$", RegexOptions.Multiline).Count); // the rival's two skins
             Assert.Contains("OnDisconnect\\nsuccess: True", log);
             Assert.Equal(2, Regex.Matches(log, @"^  skin_\d+: ItemFrame", RegexOptions.Multiline).Count); // one given, two got
