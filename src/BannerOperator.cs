@@ -106,6 +106,9 @@ public class BannerOperator : MonoBehaviour {
 		if (PlayerPrefs.GetInt ("SHOW_ADS", 1) == 1) {
 			GetComponent<Image> ().sprite = image;
 			GetComponent<Image> ().color = new Color (1f, 1f, 1f, 1f);
+			if (adhub == null) {
+				adhub = AdHub.getInstance();
+			}
 			adhub.showBanner (false);
 			setReady (true);
 		}

@@ -62,7 +62,7 @@ public class ConnectionVerifier : MonoBehaviour
         {
             callback.Invoke();
         }
-        else if (Application.internetReachability == NetworkReachability.NotReachable)
+        else if (Application.internetReachability != NetworkReachability.NotReachable)
         {
             StartCoroutine(checkLinkAvailability(0, callback, pingFailed));
         }
@@ -98,5 +98,6 @@ public class ConnectionVerifier : MonoBehaviour
         {
             failed.Invoke();
         }
+        www.Dispose();
     }
 }

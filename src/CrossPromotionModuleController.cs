@@ -133,9 +133,9 @@ public class CrossPromotionModuleController : MonoBehaviour {
 					return;
 				}
 				
-				// Only LandscapeLeft counts as landscape, and forcePortrait is applied last, so it
+				// Both landscape orientations count as landscape, and forcePortrait is applied last, so it
 				// wins when both flags are set; the other orientation's image is the fallback.
-				bool landscapeOrientation = Screen.orientation == ScreenOrientation.LandscapeLeft;
+				bool landscapeOrientation = Screen.orientation == ScreenOrientation.LandscapeLeft || Screen.orientation == ScreenOrientation.LandscapeRight;
 				if (forceLandscape) {
 					landscapeOrientation = true;
 				}

@@ -250,9 +250,11 @@ public class JackpotManager : MonoBehaviour {
 		int counter = 0;
 		// Bots of 2 to 4 items, never more than still remain, are generated until the items added
 		// reach the remaining count, e.g. 7 remaining could become bots of 3 and 4, 1 remaining a
-		// 1-item bot.
+		// 1-item bot, which holds a reserve skin if there is one.
 		while (remaining>counter) {
             JackpotBot bot = GetComponent<BotCreator>().generateBot(Mathf.Min(UnityEngine.Random.Range (2, 5), remaining - counter));
+            if (bot.skins.Count == 0)
+                break;
             counter += bot.skins.Count;
 			botsToAdd.Add (bot);
 		}

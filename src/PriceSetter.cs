@@ -90,7 +90,7 @@ public class PriceSetter : MonoBehaviour
             {
                 Debug.Log("[PriceSetter] SteamAPI response: " + wwwSteam.downloadHandler.text);
 
-                var dict = MiniJSON.Json.Deserialize(wwwSteam.downloadHandler.text) as Dictionary<string, System.Object>;
+                var dict = MiniJSON.Json.Deserialize(wwwSteam.downloadHandler.text) as Dictionary<string, System.Object> ?? new Dictionary<string, System.Object>();
                 if (dict.ContainsKey("median_price"))
                 {
                     //Get median price
@@ -168,8 +168,8 @@ public class PriceSetter : MonoBehaviour
             {
                 Debug.Log("[PriceSetter] Backend response: " + wwwBackend.downloadHandler.text);
 
-                var dict = MiniJSON.Json.Deserialize(wwwBackend.downloadHandler.text) as Dictionary<string, System.Object>;
-                var list = (List<object>)dict["prices"];
+                var dict = MiniJSON.Json.Deserialize(wwwBackend.downloadHandler.text) as Dictionary<string, System.Object> ?? new Dictionary<string, System.Object>();
+                var list = dict.ContainsKey("prices") ? (List<object>)dict["prices"] : new List<object>();
 
                 foreach (Dictionary<string, System.Object> item in list)
                 {

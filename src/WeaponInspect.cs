@@ -272,12 +272,14 @@ public class WeaponInspect : MonoBehaviour
     // Error callback
     public void OnHTTPError(string error, string transactionId)
     {
+        preloader.Play("FadeOut");
         InfoToast.showToast("Preview download error! Check Your internet connection!");
     }
 
     // Timeout callback
     public void OnHTTPTimeOut(string transactionId)
     {
+        preloader.Play("FadeOut");
         InfoToast.showToast("Preview download error! Check Your internet connection!");
     }
 

@@ -78,6 +78,7 @@ public class WebQuery : MonoBehaviour {
                     if (Time.time - startTime > 7)
                     {
                         print("Connection timeout - " + url);
+                        www.Dispose();
                         www = null;
                         if (errorCallback != null)
                             errorCallback("internet not available");
@@ -168,7 +169,7 @@ public class WebQuery : MonoBehaviour {
 
                     successCallback(www.texture.toSprite());
                 }
-                else
+                else if (errorCallback != null)
                 {
                     errorCallback("no image in this url");
                 }
@@ -176,6 +177,8 @@ public class WebQuery : MonoBehaviour {
             else
             {
                 Debug.LogError("Query fail: " + www.error);
+                if (errorCallback != null)
+                    errorCallback(www.error);
                 yield return new WaitForSeconds(0.1f); //wait before try again
             }
 

@@ -247,4 +247,19 @@ public class CasinoRuleTests
         crash.BackButton();
         Assert.Equal(TabManager.MENU, TabManager.getInstance().getActiveTab());
     }
+
+    [Fact]
+    public void AFailedFirstPingIsCheckedAgainWhenTheNetworkIsThere()
+    {
+        CasinoScene.Start(); // no server: the first ping fails
+        StubServer server = StubServer.Start();
+        Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
+        try
+        {
+            bool opened = false;
+            ConnectionVerifier.getInstance().runActionIfInternetIsAvailable(() => opened = true);
+            RunUntil(() => opened);
+        }
+        finally { Environment.SetEnvironmentVariable("GAME_SERVER", null); server.Stop(); }
+    }
 }

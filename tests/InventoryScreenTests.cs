@@ -199,6 +199,34 @@ public class InventoryScreenTests
     }
 
     [Fact]
+    public void AnErrorPageForThePriceOrThePreviewEndsTheirLoadingSigns()
+    {
+        Stage.Fresh();
+        Open(new Skin(Stage.LoadCase("chroma3").getSkins()[0]));
+        WeaponInspect inspect = Engine.Find("Canvas/NewInventory/SkinInspect", true).GetComponent<WeaponInspect>();
+        Animation preloader = inspect.preloader;
+        CanvasGroup spinner = preloader.GetComponent<CanvasGroup>() ?? preloader.gameObject.AddComponent<CanvasGroup>();
+        foreach (string fade in new[] { "FadeIn", "FadeOut" })
+        {
+            AnimationClip clip = new AnimationClip();
+            clip.SetCurve("", typeof(CanvasGroup), "m_Alpha", AnimationCurve.Constant(0, 0.1f, fade == "FadeIn" ? 1 : 0));
+            preloader.AddClip(clip, fade);
+        }
+        StubServer server = StubServer.Start();
+        Environment.SetEnvironmentVariable("GAME_SERVER", server.Url + "/testing/status.php?code=503&to=");
+        try
+        {
+            InventorySupplierUpgraded.getInstance().transform.GetChild(0).GetComponent<Button>().onClick.Invoke();
+            inspect.preview();
+            for (int i = 0; i < 100 && (inspect.loadingCircle.activeSelf || spinner.alpha != 0); i++) MysteryStoreAdsTests.Frames(0.1f);
+            Assert.False(inspect.loadingCircle.activeSelf);
+            Assert.True(inspect.window.transform.GetChild(4).GetChild(1).GetComponent<Button>().interactable);
+            Assert.Equal(0, spinner.alpha);
+        }
+        finally { Environment.SetEnvironmentVariable("GAME_SERVER", null); server.Stop(); }
+    }
+
+    [Fact]
     public void ANameTagCostsCoinsAndOnlyAllowedNamesPass()
     {
         Skin skin = Make("AK-47", SkinRarity.BLUE);

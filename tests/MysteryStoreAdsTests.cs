@@ -99,6 +99,23 @@ public class MysteryStoreAdsTests
     }
 
     [Fact]
+    public void TheHouseBannerTakesItsImageWhileHiddenAndAFailedImageDownloadIsReported()
+    {
+        Stage.Fresh();
+        WebQuery web = new GameObject("GameManager", typeof(WebQuery)).GetComponent<WebQuery>();
+        GameObject hidden = new GameObject("bannerAd", typeof(Image));
+        hidden.SetActive(false);
+        BannerOperator banner = hidden.AddComponent<BannerOperator>();
+        Engine.StartScene();
+        Sprite image = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+        Assert.Contains("Custom ad successfully loaded.", Printed("Custom", () => banner.setImage(image)));
+        string error = null;
+        web.downloadSprite("https://img.settings.example/banners/today_320x50.png", s => { }, e => error = e, false);
+        Frames(0.3f);
+        Assert.NotNull(error);
+    }
+
+    [Fact]
     public void AMysteryOpeningTakesOneNoneIsRefusedAndTheAdWaitsForItsCooldown()
     {
         StartScene();
