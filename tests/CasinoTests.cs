@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Double, crash, exchange to coins and withdraw (issue 8): each in the host, then their rules in this process.
+// Double, crash, exchange to coins and withdraw: each in the host, then their rules in this process.
 public class CasinoTests
 {
     static string Run(HostRun host, string[] codes, params string[] commands)

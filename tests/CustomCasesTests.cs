@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using static MysteryStoreAdsTests;
 
-// Issue 10: custom (server) cases and the ways to get them.
+// Custom (server) cases and the ways to get them.
 [Collection("engine")]
 public class CustomCasesTests
 {

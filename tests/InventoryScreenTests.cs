@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 5: the inventory screen (pages, filters, sort, inspect, rename, remove).
+// The inventory screen (pages, filters, sort, inspect, rename, remove).
 [Collection("engine")]
 public class InventoryScreenTests
 {

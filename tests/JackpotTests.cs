@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The jackpot (issue 7): a round in the host, and the draw, the deposit limits and the round's phases in this process.
+// The jackpot: a round in the host, and the draw, the deposit limits and the round's phases in this process.
 public class JackpotTests
 {
     public static readonly string[] Codes = { "EXPBOOST0500", "SKINS4FREE01", "COINS1000ABC" };

@@ -9,7 +9,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 9: mystery cases, the store and the ads.
+// Mystery cases, the store and the ads.
 [Collection("engine")]
 public class MysteryStoreAdsTests
 {

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 4: open a case, from the case list to a kept drop.
+// Open a case, from the case list to a kept drop.
 [Collection("engine")]
 public class OpenCaseTests
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 6: the trade-up contract.
+// The trade-up contract.
 [Collection("engine")]
 public class TradeupTests
 {
