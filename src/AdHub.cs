@@ -28,20 +28,20 @@ public class AdHub  {
 	private float lastAdTime = Time.time - 10;
 	private float adSecondsDelay = 110;
 
-	public void showBanner(bool b) {
+	public void showBanner(bool show) {
 		//Does not show banner, if it is a first launch and user skipped tutorial
 		if (TabManager.getInstance () != null && TabManager.getInstance ().tabsChanges < 2) {
 			return;
 		}
 			
 		if(Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer) {
-			if (b) {
+			if (show) {
 				heyzapManager.showBanner ();
 			} else {
 				heyzapManager.hideBanner ();
 			}
 		} else if(PlatformUtils.isWindows()) { // windows
-			if (b) {
+			if (show) {
 				windowsAdsManager.showBanner ();
 			} else {
 				windowsAdsManager.hideBanner ();

@@ -530,10 +530,10 @@ public class AppManager : MonoBehaviour {
         }
     }
 
-    public void activateDebugReporter(bool b)
+    public void activateDebugReporter(bool active)
     {
-        debugReporter.SetActive(b);
-        if(b)
+        debugReporter.SetActive(active);
+        if(active)
         {
             AppSettings.developerMode = true;
         }

@@ -78,9 +78,7 @@ public class BotCreator : MonoBehaviour {
             avatarID = Random.Range(1, avatars+1);
         }
         usedAvatars.Add(avatarID);
-        Sprite avatar;
-        avatar = Resources.Load<Sprite>("BotAssets/avatars/avatar" + avatarID);
-        return avatar;
+        return Resources.Load<Sprite>("BotAssets/avatars/avatar" + avatarID);
     }
 
     public void resetReservedAvatars()

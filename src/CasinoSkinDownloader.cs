@@ -127,17 +127,16 @@ public class CasinoSkinDownloader {
 
 		for (int i = 0; i < list.Count; i++) {
 			Dictionary<string, object> elem = (Dictionary<string, object>)list [i];
-			foreach (KeyValuePair<string, object> cheapSkin in elem) {
-				string code = cheapSkin.Key;
+			foreach (KeyValuePair<string, object> skinEntry in elem) {
+				string code = skinEntry.Key;
 				float price = 0f;
 
-				if (float.TryParse (cheapSkin.Value.ToString (), out price)) {
+				if (float.TryParse (skinEntry.Value.ToString (), out price)) {
 					price = price / 100f; // Convert cents to dollars
 				} else {
-					Dictionary<string, object> info = (Dictionary<string, object>)cheapSkin.Value;
+					Dictionary<string, object> info = (Dictionary<string, object>)skinEntry.Value;
 					if (info != null && info.ContainsKey ("value")) {
-						double priceDouble = Convert.ToDouble (info ["value"]);
-						price = (float)priceDouble;
+						price = (float)Convert.ToDouble (info ["value"]);
 					}
 
 				}

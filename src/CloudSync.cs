@@ -106,18 +106,18 @@ public class CloudSync : MonoBehaviour {
 			for(int i = 0; i < localEQ.Length; i += 4) {
 				newLocalEQ.Add(localEQ.Substring(i, 4));
 			}
-			List<string> skin1 = new List<string>(newLocalEQ);
-			List<string> skin2 = new List<string>(newCloudEQ);
+			List<string> addedSkins = new List<string>(newLocalEQ);
+			List<string> removedSkins = new List<string>(newCloudEQ);
 			foreach(string skin in newCloudEQ) {
-				skin1.Remove(skin);
+				addedSkins.Remove(skin);
 			}
-			foreach(string skin in skin1) {
+			foreach(string skin in addedSkins) {
 				toAdd += skin;
 			}
 			foreach(string skin in newLocalEQ) {
-				skin2.Remove(skin);
+				removedSkins.Remove(skin);
 			}
-			foreach(string skin in skin2) {
+			foreach(string skin in removedSkins) {
 				toRemove += skin;
 			}
 			form.AddField("add", toAdd);
