@@ -27,7 +27,7 @@ public class CustomCaseOpeningPrepare : MonoBehaviour {
     public void setupTab(CustomCase customcs) {
         if (customcs == null) {
             Debug.LogError("Custom Case not found");
-            TabManager.getInstance().openTab(0);
+            TabManager.getInstance().openTab(TabManager.MENU);
             return;
         }
         cs = customcs;

@@ -38,7 +38,7 @@ public class CustomCaseOptionsCreator : MonoBehaviour {
         if (option is FreeSampleReceive || option is InfiniteReceive || option is DownloadReceive && Application.platform != RuntimePlatform.Android && !Application.isEditor) {
             return;
         }
-        GameObject newOption = Instantiate(model) as GameObject;
+        GameObject newOption = Instantiate(model);
         newOption.transform.SetParent(window.transform);
         newOption.transform.localScale = Vector3.one;
         ReceiveOptionUIManager optionUIManager = newOption.GetComponent<ReceiveOptionUIManager>();
@@ -51,7 +51,6 @@ public class CustomCaseOptionsCreator : MonoBehaviour {
         }
         RectTransform down = GetComponentInChildren<VerticalLayoutGroup>(true).transform.GetComponent<RectTransform>();
         down.offsetMax = new Vector2(down.offsetMax.x, 0);
-        float tmp = Mathf.Min(0, -(down.transform.childCount * 40) + 20);
-        down.offsetMin = new Vector2(down.offsetMin.x, tmp);
+        down.offsetMin = new Vector2(down.offsetMin.x, Mathf.Min(0, -(down.transform.childCount * 40) + 20));
     }
 }

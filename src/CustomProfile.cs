@@ -55,9 +55,9 @@ public class CustomProfile
 		//Save Avatar to a texture
 		Texture2D srcTexture = avatarSprite.texture;
 		
-		byte[] itemBGBytes = srcTexture.EncodeToPNG();
+		byte[] avatarBytes = srcTexture.EncodeToPNG();
 		
-		string textureBase64 = System.Convert.ToBase64String(itemBGBytes);
+		string textureBase64 = System.Convert.ToBase64String(avatarBytes);
 		
 		PlayerPrefs.SetString("AvatarString", textureBase64);
 	}

@@ -50,7 +50,7 @@ public class DailyRewardController : MonoBehaviour
     /// <summary>
     /// Alternates between the two tap animations on each case tap.
     /// </summary>
-    private bool helpFlag = false;
+    private bool useFirstTapAnimation = false;
     /// <summary>
     /// 0 mystery cases, 1 sticker, 2 experience, 3 coins; chosen in CaseButtonTap and read by
     /// ClaimButtonCallback.
@@ -240,7 +240,7 @@ public class DailyRewardController : MonoBehaviour
     public void CaseButtonTap()
     {
         CaseAnimation.Stop();
-        if (helpFlag)
+        if (useFirstTapAnimation)
         {
             CaseAnimation.Play("DailyRewardTap1");
         }
@@ -248,7 +248,7 @@ public class DailyRewardController : MonoBehaviour
         {
             CaseAnimation.Play("DailyRewardTap2");
         }
-        helpFlag = !helpFlag;
+        useFirstTapAnimation = !useFirstTapAnimation;
 
         // Each tap removes 0.03 alpha. From full opacity, the instruction hides on the 4th tap
         // (0.88 < 0.90) and the case opens on the 17th (0.49 <= 0.5).
@@ -274,16 +274,16 @@ public class DailyRewardController : MonoBehaviour
 
             // The float overload of Random.Range includes both ends. On the first slot the roll is
             // fixed at 45, which always gives a sticker.
-            float seed = UnityEngine.Random.Range(0f, 100f);
+            float roll = UnityEngine.Random.Range(0f, 100f);
 
             if (CurrentRewardIndex == 0) //fixed reward on the first day
-                seed = 45;
+                roll = 45;
 
             //0-30
             string OutputString = string.Empty;
             // Bands: up to 30 gives mystery cases, above 30 to 60 a sticker, above 60 to 80
             // experience, above 80 to 100 coins.
-            if (seed <= 30)
+            if (roll <= 30)
             {
                 WhichReward = 0;
                 // The integer overload excludes 5, so the player gets 1 to 4 cases.
@@ -294,7 +294,7 @@ public class DailyRewardController : MonoBehaviour
 
                 setIcon(MysteryCaseSprite);
             }//30-60
-            else if (seed > 30 && seed <= 60)
+            else if (roll > 30 && roll <= 60)
             {
                 WhichReward = 1;
 
@@ -304,7 +304,7 @@ public class DailyRewardController : MonoBehaviour
 
                 setIcon(stickerReward.getImage());
             }//60-80
-            else if (seed > 60 && seed <= 80)
+            else if (roll > 60 && roll <= 80)
             {
                 WhichReward = 2;
 
@@ -317,7 +317,7 @@ public class DailyRewardController : MonoBehaviour
 
                 setIcon(ExpSprite);
             }//80-100
-            else if (seed > 80 && seed <= 100)
+            else if (roll > 80 && roll <= 100)
             {
                 WhichReward = 3;
 
@@ -368,7 +368,7 @@ public class DailyRewardController : MonoBehaviour
         RewardAnimation.GetComponent<Image>().sprite = sprite;
         // Keeps the texture's aspect at a fixed height of 222: a 512x256 texture gives ratio 2 and
         // a 444x222 size.
-        float ratio = ((float)(sprite.texture.width)) / (float)(sprite.texture.height);
+        float ratio = ((float)(sprite.texture.width)) / sprite.texture.height;
         print("ratio:" + ratio);
         RectTransform rt = RewardAnimation.GetComponent<RectTransform>();
         rt.sizeDelta = new Vector2(222 * ratio, 222);

@@ -35,8 +35,7 @@ public class ExchangeTab : MonoBehaviour
 		int val = Mathf.RoundToInt(Inventory.getInstance().getJackpotDepositValue() * AppSettings.coinsInOneEuro);
 		if(val > 0)
 		{
-			int app = val;
-			MsgBox.Show(0, translator.getTranslation(Strings.ROULETTE_EXCHANGE).Replace("%", app.ToString()), translator.getTranslation(Strings.WARNING), MsgBoxButtons.YES_NO, MsgBoxStyle.Warning,
+			MsgBox.Show(0, translator.getTranslation(Strings.ROULETTE_EXCHANGE).Replace("%", val.ToString()), translator.getTranslation(Strings.WARNING), MsgBoxButtons.YES_NO, MsgBoxStyle.Warning,
 				new DialogResultMethod(exchangeDecision), true, translator.getTranslation(Strings.YES), translator.getTranslation(Strings.CANCEL), string.Empty);
 		}
 		else
@@ -56,8 +55,8 @@ public class ExchangeTab : MonoBehaviour
 
 	private void exchangeAccept()
 	{
-		float val = Inventory.getInstance().getJackpotDepositValue();
-		float inv = Inventory.getInstance().getInventoryValue();
+		float depositValue = Inventory.getInstance().getJackpotDepositValue();
+		float inventoryValue = Inventory.getInstance().getInventoryValue();
 		int value = Mathf.RoundToInt(Inventory.getInstance().getJackpotDepositValue() * AppSettings.coinsInOneEuro);
 		addCoins(value);
 		Inventory.getInstance().quickRemoveDeposit();
@@ -68,7 +67,7 @@ public class ExchangeTab : MonoBehaviour
 		{
 			SocialWrapper.getInstance().unlockAchievement("YOUR_GAMBLER_ACHIEVEMENT_ID");
 		}
-		if(val > 0.1f * inv)
+		if(depositValue > 0.1f * inventoryValue)
 		{
 			Inventory.getInstance().CommitImportantValuesChange();
 			Inventory.getInstance().CommitImportantEQChange();
@@ -97,7 +96,7 @@ public class ExchangeTab : MonoBehaviour
 		}
 		else
 		{
-			TabManager.getInstance().openTab(0);
+			TabManager.getInstance().openTab(TabManager.MENU);
 		}
 		openedFromRoulette = false;
 		openedFromCrash = false;

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public class FlashingElement : MonoBehaviour {
 
     bool isFadeIn = true;
-    float timeLeft;
+    float stepTimer;
     public bool groupFlash = false;
 
     Image img;
@@ -44,12 +44,12 @@ public class FlashingElement : MonoBehaviour {
         // At 60 fps this adds about 2.67 per frame, so a step fires on every frame. The pulse
         // therefore runs at one 0.01 step per frame unless frames are shorter than 1/160 s. For
         // example, fading from 0.05 up to 0.9 takes about 85 frames.
-        timeLeft += Time.deltaTime * 160;
-        if ( timeLeft > 1 )
+        stepTimer += Time.deltaTime * 160;
+        if ( stepTimer > 1 )
         {
             // The counter resets to zero instead of subtracting 1, so the leftover time is dropped
             // and at most one step happens per frame.
-            timeLeft = 0;
+            stepTimer = 0;
             if ( isFadeIn )
             {
                 if ( alpha >= 0.9f )

@@ -40,12 +40,12 @@ public class GameCenterManager : MonoBehaviour
 	{
 		print("IOSGameGameCenterVerifySuccess: "+result);
 		try {
-			Dictionary<string, object> x = MiniJSON.Json.Deserialize(result) as Dictionary<string, object>;
-			string signature = JsonHelper.fetchString(x, "signature");
-			string salt = JsonHelper.fetchString(x, "salt");
-			string timestamp = JsonHelper.fetchString(x, "timestamp");
-			string publicKeyUrl = JsonHelper.fetchString(x, "publicKeyUrl");
-			string playerID = JsonHelper.fetchString(x, "playerID");
+			Dictionary<string, object> json = MiniJSON.Json.Deserialize(result) as Dictionary<string, object>;
+			string signature = JsonHelper.fetchString(json, "signature");
+			string salt = JsonHelper.fetchString(json, "salt");
+			string timestamp = JsonHelper.fetchString(json, "timestamp");
+			string publicKeyUrl = JsonHelper.fetchString(json, "publicKeyUrl");
+			string playerID = JsonHelper.fetchString(json, "playerID");
 			print("Got GameCenter parameters: "+signature+", "+salt+", "+timestamp+", "+publicKeyUrl+", "+playerID);
 			timestamp = StringUtils.ToBigEndian(timestamp);
 			CloudSync.getInstance().SocialMediumVerificationCallback(playerID, signature, timestamp, publicKeyUrl, salt);

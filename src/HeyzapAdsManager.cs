@@ -48,7 +48,7 @@ public class HeyzapAdsManager {
 			if(adState=="loaded" ) {
 				Debug.Log("HeyZap banner loaded - callback info");
 				TabManager manager = TabManager.getInstance();
-				if(manager != null && manager.getActiveTab() != 0) {
+				if(manager != null && manager.getActiveTab() != TabManager.MENU) {
 					HZBannerAd.Hide();
 				}
 
