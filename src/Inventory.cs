@@ -204,13 +204,13 @@ public class Inventory : MonoBehaviour
         }
     }
 
-    public string serializeSkins(InventoryWrap skin)
+    public string serializeSkins(InventoryWrap wrap)
     {
         XmlSerializer serializer = new XmlSerializer(typeof(InventoryWrap));
 
         using (StringWriter textWriter = new StringWriter())
         {
-            serializer.Serialize(textWriter, skin);
+            serializer.Serialize(textWriter, wrap);
             return textWriter.ToString();
         }
     }
@@ -688,12 +688,12 @@ public class Inventory : MonoBehaviour
 
             if (wwwText.Contains("user not found") || wwwText.Contains("no eq"))
             {
-                string tmp = Translator.getInstance().getTranslation(Strings.CLOUD_ACCOUNT_CREATED).Replace("%", PlayerPrefs.GetString(AppSettings.PLAYERNAME_TAG));
+                string message = Translator.getInstance().getTranslation(Strings.CLOUD_ACCOUNT_CREATED).Replace("%", PlayerPrefs.GetString(AppSettings.PLAYERNAME_TAG));
                 if (Application.platform != RuntimePlatform.Android) // We don't want it to say Google Play on Apple product (even if Game Center is on)
                 {
-                    tmp = tmp.Replace("GooglePlay", "GameCenter").Replace("Google Play", "GameCenter");
+                    message = message.Replace("GooglePlay", "GameCenter").Replace("Google Play", "GameCenter");
                 }
-                InfoToast.showToast(tmp, 5f);
+                InfoToast.showToast(message, 5f);
 
                 createBackup();
 

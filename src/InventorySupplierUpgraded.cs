@@ -53,7 +53,7 @@ public class InventorySupplierUpgraded : MonoBehaviour
         }
 
         for (int i = 0; i < number; i++) {
-            GameObject obj = (GameObject)Instantiate(skinFrame);
+            GameObject obj = Instantiate(skinFrame);
             obj.transform.SetParent(gameObject.transform);
             obj.name = "skin_" + i;
             obj.transform.localScale = Vector3.one;
@@ -438,8 +438,7 @@ public class InventorySupplierUpgraded : MonoBehaviour
     }
 
     private int getPagesCount() {
-        int number = (int)Mathf.Ceil((toShow.Count - 1) / AppSettings.itemsOnPage) + 1;
-        return number;
+        return (int)Mathf.Ceil((toShow.Count - 1) / AppSettings.itemsOnPage) + 1;
     }
 
     public void refreshSorting() {

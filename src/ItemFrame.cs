@@ -49,9 +49,9 @@ public class ItemFrame : MonoBehaviour
 		transform.GetChild(2).GetChild(0).GetComponent<Text>().text = name;
 	}
 
-	public void setLore(string name)
+	public void setLore(string lore)
 	{
-		transform.GetChild(2).GetChild(1).GetComponent<Text>().text = name;
+		transform.GetChild(2).GetChild(1).GetComponent<Text>().text = lore;
 	}
 
 	public void setSecondLore(string lore)

@@ -30,7 +30,6 @@ public class JackpotDraw : MonoBehaviour {
 	/// Linear search by getID that returns null when no bot matches.
 	/// </summary>
 	public JackpotBot getBotByID(List<JackpotBot> list, string id) {
-        JackpotBot result = null;
         for (int i = 0; i < list.Count; i++)
         {
             if (list[i].getID() == id)
@@ -38,7 +37,7 @@ public class JackpotDraw : MonoBehaviour {
                 return list[i];
             }
         }
-        return result;
+        return null;
     }
     
     public void startDraw(List<JackpotBot> bots)

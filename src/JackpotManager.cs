@@ -61,7 +61,6 @@ public class JackpotManager : MonoBehaviour {
 	/// </summary>
 	public static int todayJackpots;
 
-	static Action vj;
 	/// <summary>
 	/// Item counts for the first bots of a round, indexed by the current bot count; reset shuffles
 	/// it in place before the opening bots are drawn.
@@ -71,8 +70,7 @@ public class JackpotManager : MonoBehaviour {
 		ready = true;
 		sounds = SoundPlayer.getInstance();
         reset();
-		CustomProfile cst = CustomProfile.getInstance ();
-		cst.getAvatar ();
+		CustomProfile.getInstance ().getAvatar ();
 	}
 
 	/// <summary>
@@ -163,8 +161,8 @@ public class JackpotManager : MonoBehaviour {
 			addBot (5);
 		}
 		yield return new WaitForSeconds(1f);
-		if (getSkinsCount() < 25) {
-			addBot (25 - getSkinsCount ());
+		if (getSkinsCount() < poolSize) {
+			addBot (poolSize - getSkinsCount ());
 			List<JackpotBot> list = new List<JackpotBot> ();
 			// The empty list means startJackpot skips straight to the announcement and countdown.
 			StartCoroutine (startJackpot (list));
@@ -393,7 +391,7 @@ public class JackpotManager : MonoBehaviour {
             return;
 		}
 
-		if (getSkinsCount()>=25 || endingPhase) {
+		if (getSkinsCount()>=poolSize || endingPhase) {
 			InfoToast.showToast (Translator.getInstance ().getTranslation (Strings.JACKPOT_POOL_FULL), 2);
 			return;
 		}
@@ -444,8 +442,8 @@ public class JackpotManager : MonoBehaviour {
 		StatsManager.getInstance().jackpotEnter(bot.getSkinsValue(),getChanceForBot(bot));
 	}
 
-	public void showWindow(bool b){
-		if (b) {
+	public void showWindow(bool show){
+		if (show) {
 			transform.GetChild (4).GetComponent<MenuWindow> ().open ();
             transform.GetChild(4).GetComponent<MenuWindow>().open();
             // Scrolls the entry list back to the top each time the window opens.
@@ -463,7 +461,7 @@ public class JackpotManager : MonoBehaviour {
 		poolCircle.transform.GetChild (0).GetChild(1).GetComponent<Text> ().text = "~"+CurrencyManager.getPrice(getPoolValue ()) + CurrencyManager.getSign ();
         // Fill is items over poolSize, e.g. 10 items gives 0.4; when the target is below the
         // current fill, as after reset, the bar snaps to 0 before tweening up over one second.
-        float val = (float)counter / (float)poolSize;
+        float val = (float)counter / poolSize;
         if (slider.fillAmount > val)
         {
             slider.fillAmount = 0;

@@ -76,18 +76,15 @@ public class KnivesManager : MonoBehaviour
         // other type uses the parameterless draw.
         if (type == KnifeType.NORMAL_CHROMA)
         {
-            Skin skin = knifeSet.getRandomKnife(KnifeType.NORMAL_CHROMA);
-            return skin;
+            return knifeSet.getRandomKnife(KnifeType.NORMAL_CHROMA);
         }
         else if (type == KnifeType.NORMAL_GAMMA)
         {
-            Skin skin = knifeSet.getRandomKnife(KnifeType.NORMAL_GAMMA);
-            return skin;
+            return knifeSet.getRandomKnife(KnifeType.NORMAL_GAMMA);
         }
         else if (type == KnifeType.NORMAL_CHROMA_SECOND)
         {
-            Skin skin = knifeSet.getRandomKnife(KnifeType.NORMAL_CHROMA_SECOND);
-            return skin;
+            return knifeSet.getRandomKnife(KnifeType.NORMAL_CHROMA_SECOND);
         }
 
         return knifeSet.getRandomKnife();

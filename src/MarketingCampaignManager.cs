@@ -37,9 +37,9 @@ public class MarketingCampaignManager : MonoBehaviour {
 
 			for (int i = 0; i < packages.Count; i++) {
 
-				Dictionary < string, object > uh = (Dictionary<string, object>)packages [i];
+				Dictionary < string, object > campaignsByName = (Dictionary<string, object>)packages [i];
 
-				foreach (KeyValuePair<string, object> campaign in uh) {
+				foreach (KeyValuePair<string, object> campaign in campaignsByName) {
 					
 					MarketingCampaign cp = new MarketingCampaign ();
 
@@ -47,15 +47,15 @@ public class MarketingCampaignManager : MonoBehaviour {
 
 
 
-					Dictionary<string, object> ap = (Dictionary<string, object>)campaign.Value;
+					Dictionary<string, object> campaignData = (Dictionary<string, object>)campaign.Value;
 
-					cp.platform = JsonHelper.fetchInt(ap, "platform");
-					cp.buttonText = JsonHelper.fetchString(ap, "buttonText");
-					cp.targetURL = JsonHelper.fetchString(ap, "targetURL");
-					cp.imageURL = JsonHelper.fetchString(ap, "imageURL");
-					cp.cases = JsonHelper.fetchInt(ap, "cases");
-					cp.action = JsonHelper.fetchInt(ap, "action");
-					cp.appPackage = JsonHelper.fetchString(ap, "appPackage");
+					cp.platform = JsonHelper.fetchInt(campaignData, "platform");
+					cp.buttonText = JsonHelper.fetchString(campaignData, "buttonText");
+					cp.targetURL = JsonHelper.fetchString(campaignData, "targetURL");
+					cp.imageURL = JsonHelper.fetchString(campaignData, "imageURL");
+					cp.cases = JsonHelper.fetchInt(campaignData, "cases");
+					cp.action = JsonHelper.fetchInt(campaignData, "action");
+					cp.appPackage = JsonHelper.fetchString(campaignData, "appPackage");
 
 					campaigns.Add (cp);
 

@@ -42,9 +42,9 @@ public class MenuManager : MonoBehaviour
 		}
 	}
 
-	void showLocks(bool b)
+	void showLocks(bool show)
 	{
-		transform.GetChild(5).GetChild(1).gameObject.SetActive(b);
-		transform.GetChild(6).GetChild(1).gameObject.SetActive(b);
+		transform.GetChild(5).GetChild(1).gameObject.SetActive(show);
+		transform.GetChild(6).GetChild(1).gameObject.SetActive(show);
 	}
 }

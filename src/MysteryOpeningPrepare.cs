@@ -94,20 +94,20 @@ public class MysteryOpeningPrepare : MonoBehaviour
 		if (PlayerPrefs.HasKey(timeTag))
 		{
 			string decr = SecuredData.simpleDecrypt(PlayerPrefs.GetString(timeTag));
-			System.DateTime temp;
+			System.DateTime lastWatch;
 
-			if (!System.DateTime.TryParse(decr, out temp))
+			if (!System.DateTime.TryParse(decr, out lastWatch))
 			{
 				Debug.LogError("Failed to parse date");
 				return;
 			}
 
-			System.TimeSpan delta = now.Subtract(temp);
+			System.TimeSpan delta = now.Subtract(lastWatch);
 
 			if (delta.TotalMinutes < cooldownInMinutes) {
 				
 				cantWatchContent.SetActive(true);
-				delta = temp.AddMinutes(cooldownInMinutes).Subtract(now);
+				delta = lastWatch.AddMinutes(cooldownInMinutes).Subtract(now);
 				cantWatchContent.transform.GetChild(0).GetComponent<Text>().text =
 					translator.getTranslation(Strings.COOLDOWN) + " "
 						+ delta.Hours.ToString("00") + ":" + delta.Minutes.ToString("00");

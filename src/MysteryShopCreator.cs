@@ -15,12 +15,12 @@ public class MysteryShopCreator : MonoBehaviour
 	public GameObject saleIcon1, saleIcon2, saleIcon3;
 	public GameObject ScrollRectContent;
 
-	private Translator trans;
+	private Translator translator;
 	private bool DownloadClicked;
 
 	public void Init ()
 	{		
-		trans = Translator.getInstance ();
+		translator = Translator.getInstance ();
 		CrossPromo = FindObjectOfType<CrossPromotionModuleController> ();
 
 		IAP1.SetActive (false);
@@ -34,24 +34,24 @@ public class MysteryShopCreator : MonoBehaviour
 		}
 
 		if (DownloadCampaign.activeSelf) {
-			DownloadCampaign.transform.GetChild (0).GetComponent<Text> ().text = trans.getTranslation (Strings.INSTALL_LABEL).Replace ("%1", CrossPromo.GetPromotedAppName ()).Replace ("%2", CrossPromo.GetDownloadCampaignReward ().ToString ()).Replace (" [", "\n[");
+			DownloadCampaign.transform.GetChild (0).GetComponent<Text> ().text = translator.getTranslation (Strings.INSTALL_LABEL).Replace ("%1", CrossPromo.GetPromotedAppName ()).Replace ("%2", CrossPromo.GetDownloadCampaignReward ().ToString ()).Replace (" [", "\n[");
 			if (CrossPromo.getPromotedLogo () != null) {
 				DownloadCampaign.transform.GetChild (0).GetChild (0).GetComponent<Image> ().sprite = CrossPromo.getPromotedLogo ();
 			}
 		}
 
 		//adjust scrollrect height
-		Vector2 d = ScrollRectContent.GetComponent<RectTransform> ().sizeDelta;
-		d.y = 0;
+		Vector2 size = ScrollRectContent.GetComponent<RectTransform> ().sizeDelta;
+		size.y = 0;
 		for (int i = 0; i < ScrollRectContent.transform.childCount; i++) {
 			if (ScrollRectContent.transform.GetChild (i).gameObject.activeSelf) {
-				d.y = d.y + ScrollRectContent.transform.GetChild (i).GetComponent<RectTransform> ().sizeDelta.y;
+				size.y = size.y + ScrollRectContent.transform.GetChild (i).GetComponent<RectTransform> ().sizeDelta.y;
 			}
 		}
-		if (d.y < ScrollRectContent.transform.parent.parent.GetComponent<RectTransform> ().sizeDelta.y) {
-			d.y = ScrollRectContent.transform.parent.parent.GetComponent<RectTransform> ().sizeDelta.y;
+		if (size.y < ScrollRectContent.transform.parent.parent.GetComponent<RectTransform> ().sizeDelta.y) {
+			size.y = ScrollRectContent.transform.parent.parent.GetComponent<RectTransform> ().sizeDelta.y;
 		}
-		ScrollRectContent.GetComponent<RectTransform> ().sizeDelta = d;
+		ScrollRectContent.GetComponent<RectTransform> ().sizeDelta = size;
 
 		int active = 0;
 		Transform parent = transform.GetChild (1).GetChild (1).GetChild (0).GetChild (0);
@@ -61,13 +61,13 @@ public class MysteryShopCreator : MonoBehaviour
 			}
 		}
 		print ("Active offers: " + active);
-		RectTransform r = parent.GetComponent<RectTransform> ();
+		RectTransform rect = parent.GetComponent<RectTransform> ();
 		if (active == 5) {
-			r.offsetMin = new Vector2 (r.offsetMin.x, -166);
+			rect.offsetMin = new Vector2 (rect.offsetMin.x, -166);
 		} else if (active == 6) {
-			r.offsetMin = new Vector2 (r.offsetMin.x, -286);
+			rect.offsetMin = new Vector2 (rect.offsetMin.x, -286);
 		} else {
-			r.offsetMin = new Vector2 (r.offsetMin.x, 0);
+			rect.offsetMin = new Vector2 (rect.offsetMin.x, 0);
 		}
 
 		//sale icon
@@ -87,7 +87,7 @@ public class MysteryShopCreator : MonoBehaviour
 	{
 		if (!focusStatus && DownloadClicked) {
 			DownloadClicked = false;
-			InfoToast.showToast (trans.getTranslation (Strings.VERIFYING), 2f);
+			InfoToast.showToast (translator.getTranslation (Strings.VERIFYING), 2f);
 			StartCoroutine (WaitAndCheckIfInstalled (2f));
 		}
 	}
@@ -104,7 +104,7 @@ public class MysteryShopCreator : MonoBehaviour
 			PlayerPrefs.Save ();
 			AnalyticsWrapper.logEvent ("PROMOINSTALLED_" + CrossPromo.getPromotedPackageID ().Replace (".", "_"));
 		} else {
-			InfoToast.showToast (trans.getTranslation (Strings.NOT_INSTALLED).Replace ("%", CrossPromo.GetPromotedAppName ()), 2f);
+			InfoToast.showToast (translator.getTranslation (Strings.NOT_INSTALLED).Replace ("%", CrossPromo.GetPromotedAppName ()), 2f);
 		}
 	}
 }

@@ -95,7 +95,7 @@ public class OpeningManager : MonoBehaviour
 					}
 				}
 
-			GameObject frame = (GameObject)Instantiate(pattern);
+			GameObject frame = Instantiate(pattern);
 			frame.transform.SetParent (transform.GetChild(0).GetChild(0));
 			frame.name = "skin_" + i;
 			ItemFrame itemFrame = frame.GetComponent<ItemFrame> ();
