@@ -27,7 +27,7 @@ public class PreviewSupplier : MonoBehaviour
 
 		if (cs.knifeType != KnifeType.NO_KNIVES)
 		{
-			GameObject knife = (GameObject)Instantiate(skinPrefab);
+			GameObject knife = Instantiate(skinPrefab);
 			knife.transform.SetParent(gameObject.transform);
 			knife.name = "knife";
 			ItemFrame itemFrame = knife.GetComponent<ItemFrame>();
@@ -45,7 +45,7 @@ public class PreviewSupplier : MonoBehaviour
 
 		foreach (Skin skin in cs.getSkins())
 		{
-			GameObject skinFrame = (GameObject)Instantiate(skinPrefab);
+			GameObject skinFrame = Instantiate(skinPrefab);
 			skinFrame.transform.SetParent(gameObject.transform);
 			skinFrame.name = "skin_" + skin.getID();
 			ItemFrame itemFrame = skinFrame.GetComponent<ItemFrame>();

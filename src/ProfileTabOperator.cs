@@ -50,7 +50,7 @@ public class ProfileTabOperator : MonoBehaviour
 		if (levelsystem.getCurrentLevel () >= 17) {
 			slider = 1;
 		} else {
-			slider = (float)(levelsystem.getExp () - levelsystem.getCurrentReachedTreshold ()) / (float)(levelsystem.nextLevelTreshold () - levelsystem.getCurrentReachedTreshold ());
+			slider = (float)(levelsystem.getExp () - levelsystem.getCurrentReachedTreshold ()) / (levelsystem.nextLevelTreshold () - levelsystem.getCurrentReachedTreshold ());
 		}
 		GameObject.Find ("XPSlider").GetComponent<Slider> ().value = slider;
 
@@ -138,8 +138,8 @@ public class ProfileTabOperator : MonoBehaviour
 
 	private void setRankImage (Sprite img)
 	{
-		GameObject nickObj = GameObject.Find ("RankIcon");
-		nickObj.GetComponent<Image> ().sprite = img;
+		GameObject rankIconObj = GameObject.Find ("RankIcon");
+		rankIconObj.GetComponent<Image> ().sprite = img;
 	}
 
 	private void setButtonIcon (Sprite img)

@@ -138,14 +138,14 @@ public class PromoCodesController : MonoBehaviour
                 if (Reward.ContainsKey("mystery")) MysteryCases = JsonHelper.fetchInt(Reward, "mystery");
                 foreach (Dictionary<string, object> wpn in Weapons)
                 {
-                    Skin skno = new Skin();
-                    skno.weapon = JsonHelper.fetchString(wpn, "weaponName");
-                    skno.skinName = JsonHelper.fetchString(wpn, "skinName");
-                    skno.rarity = (SkinRarity)JsonHelper.fetchInt(wpn, "skinRarity");
-                    skno.con = (SkinCondition)JsonHelper.fetchInt(wpn, "skinCondition");
-                    skno.stattrak = JsonHelper.fetchBool(wpn, "stattrak");
-                    skno.souvenir = JsonHelper.fetchBool(wpn, "souvenir");
-                    Inventory.getInstance().addNewSkin(skno);
+                    Skin skin = new Skin();
+                    skin.weapon = JsonHelper.fetchString(wpn, "weaponName");
+                    skin.skinName = JsonHelper.fetchString(wpn, "skinName");
+                    skin.rarity = (SkinRarity)JsonHelper.fetchInt(wpn, "skinRarity");
+                    skin.con = (SkinCondition)JsonHelper.fetchInt(wpn, "skinCondition");
+                    skin.stattrak = JsonHelper.fetchBool(wpn, "stattrak");
+                    skin.souvenir = JsonHelper.fetchBool(wpn, "souvenir");
+                    Inventory.getInstance().addNewSkin(skin);
                 }
 
                 string RewardInfo = "Added ";

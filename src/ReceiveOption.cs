@@ -61,8 +61,7 @@ public class ReceiveOption {
     public string getTimeLeftString(int delay) {
         int timeLeft = delay * 60 - getTimeDifference(delay);
         TimeSpan estimatedTime = TimeSpan.FromMinutes(timeLeft);
-        string bound = (int)estimatedTime.TotalHours + ":" + estimatedTime.Minutes.ToString("00");
-        return bound;
+        return (int)estimatedTime.TotalHours + ":" + estimatedTime.Minutes.ToString("00");
     }
 
     public virtual void onCreate(ReceiveOptionUIManager uiOption) {}
@@ -164,8 +163,7 @@ public class DownloadReceive : ReceiveOption {
     public override void onCreate(ReceiveOptionUIManager uiOption) {
         string key = "acquired" + package.Replace(".", "_");
         if (CrossPromotionModuleController.isPackageInstalled(package)) {
-            int success = SecuredData.getSecuredData(key);
-            if (success == 0) {
+            if (SecuredData.getSecuredData(key) == 0) {
                 uiOption.transform.GetComponentInParent<CustomCaseOpeningPrepare>().addCases(amount);
                 SecuredData.setSecuredData(key, 1);
                 AnalyticsWrapper.logEvent("caseDownloadCompleted_" + getParentCustomCase(uiOption).id);

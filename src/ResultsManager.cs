@@ -166,8 +166,7 @@ public class ResultsManager : MonoBehaviour
 
 	private void setPrice (string str)
 	{
-		float f = toFloat (str);
-		setPrice (f);
+		setPrice (toFloat (str));
 	}
 
 	private void setPrice (float f)

@@ -5,15 +5,15 @@ public class RouletteExchangeInfo : MonoBehaviour
 {
     void OnEnable()
     {
-        string eurToCryrptoRate = string.Empty;
+        string euroRate = string.Empty;
         if (CurrencyManager.cur == Currency.EURO)
         {
-            eurToCryrptoRate = "1€";
+            euroRate = "1€";
         }
         else
         {
-            eurToCryrptoRate = "1€ = " + CurrencyManager.getPrice(1f) + CurrencyManager.getSign();
+            euroRate = "1€ = " + CurrencyManager.getPrice(1f) + CurrencyManager.getSign();
         }
-        GetComponent<Text>().text = eurToCryrptoRate + " = " + AppSettings.coinsInOneEuro + " " + Translator.getInstance().getTranslation(Strings.COINS);
+        GetComponent<Text>().text = euroRate + " = " + AppSettings.coinsInOneEuro + " " + Translator.getInstance().getTranslation(Strings.COINS);
     }
 }

@@ -22,8 +22,8 @@ public class RouletteManager {
   public int getSavedCoinsCount() {
     string tag = SecuredData.toBase(coinsTag);
     if (PlayerPrefs.HasKey(tag)) {
-      string coins = SecuredData.simpleDecrypt(PlayerPrefs.GetString(tag));
-      int coinsCount = StringUtils.parseInt(coins);
+      string savedCoins = SecuredData.simpleDecrypt(PlayerPrefs.GetString(tag));
+      int coinsCount = StringUtils.parseInt(savedCoins);
       if (coinsCount > 214748364) { // cap, since someone could change the playerprefs
         return 214748364;
       }
@@ -36,11 +36,11 @@ public class RouletteManager {
     }
   }
 
-  public void changeCoins(int c) {
-    if (coins + c < 0) {
+  public void changeCoins(int amount) {
+    if (coins + amount < 0) {
       coins = 0;
     } else {
-      coins += c;
+      coins += amount;
     }
 
     saveCoins();
@@ -54,14 +54,14 @@ public class RouletteManager {
     return coins;
   }
 
-    public void setCoins(int c)
+    public void setCoins(int amount)
     {
-        coins= c;
+        coins= amount;
         saveCoins();
     }
-    public void setCoinsFromCloud(int c)
+    public void setCoinsFromCloud(int amount)
     {
-        coins = c;
+        coins = amount;
         saveCoins();
     }
     public void saveCoins() {

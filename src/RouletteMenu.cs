@@ -196,7 +196,7 @@ public class RouletteMenu : MonoBehaviour
 
         for (int i = 1; i < numbers.Count; i++)
         {
-            GameObject go = (GameObject)Instantiate(field);
+            GameObject go = Instantiate(field);
             go.name = "field" + i;
             go.transform.SetParent(field.transform.parent);
             go.transform.localScale = Vector3.one;
@@ -641,10 +641,10 @@ public class RouletteMenu : MonoBehaviour
     {
         for (int i = 0; i < 10; i++)
         {
-            int tmp = gameHistory[gameHistory.Count - 1 - i];
+            int number = gameHistory[gameHistory.Count - 1 - i];
             Transform child = historyGO.GetChild(9 - i);
-            child.GetComponent<Image>().color = getColor(getDoubleColor(tmp));
-            child.GetChild(0).GetComponent<Text>().text = tmp + string.Empty;
+            child.GetComponent<Image>().color = getColor(getDoubleColor(number));
+            child.GetChild(0).GetComponent<Text>().text = number + string.Empty;
         }
     }
 

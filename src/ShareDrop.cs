@@ -38,8 +38,7 @@ public class ShareDrop : MonoBehaviour {
 	IEnumerator WaitAndShare(float time, string text, string path, string subject) {
 		yield return new WaitForSeconds (time);
 		GameObject.Find ("ScreenshotShareManager").GetComponent<NativeShare> ().Share (text, path, subject);
-		ResultsManager resmngr = GameObject.Find ("OpeningResult").GetComponent<ResultsManager>();
-		resmngr.save ();
+		GameObject.Find ("OpeningResult").GetComponent<ResultsManager>().save ();
 		sharing = false;
 		yield break;
 

@@ -608,8 +608,7 @@ public class InventorySupplier : MonoBehaviour {
         items.Sort((firstPair, nextPair) => firstPair.Value.CompareTo(nextPair.Value));
         int cx = 0;
         foreach (var item in items) {
-            int nindex = count - cx - 1;
-            item.Key.transform.SetSiblingIndex(nindex);
+            item.Key.transform.SetSiblingIndex(count - cx - 1);
             cx++;
         }
 
@@ -632,8 +631,7 @@ public class InventorySupplier : MonoBehaviour {
         items.Sort((firstPair, nextPair) => firstPair.Value.CompareTo(nextPair.Value));
         int cx = 0;
         foreach (var item in items) {
-            int nindex = count - cx - 1;
-            item.Key.transform.SetSiblingIndex(nindex);
+            item.Key.transform.SetSiblingIndex(count - cx - 1);
             cx++;
         }
 
@@ -655,8 +653,7 @@ public class InventorySupplier : MonoBehaviour {
         items.Sort((firstPair, nextPair) => firstPair.Value.CompareTo(nextPair.Value));
         int cx = 0;
         foreach (var item in items) {
-            int nindex = cx;
-            item.Key.transform.SetSiblingIndex(nindex);
+            item.Key.transform.SetSiblingIndex(cx);
             cx++;
         }
 
@@ -678,8 +675,7 @@ public class InventorySupplier : MonoBehaviour {
         items.Sort((firstPair, nextPair) => firstPair.Value.CompareTo(nextPair.Value));
         int cx = 0;
         foreach (var item in items) {
-            int nindex = cx;
-            item.Key.transform.SetSiblingIndex(nindex);
+            item.Key.transform.SetSiblingIndex(cx);
             cx++;
         }
         this.gameObject.SetActive(true);
