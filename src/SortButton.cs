@@ -40,8 +40,8 @@ public class SortButton : MonoBehaviour
 		}
 	}
 
-	public void setIcon (Sprite i)
+	public void setIcon (Sprite sprite)
 	{
-		transform.GetChild (0).GetComponent<Image> ().sprite = i;
+		transform.GetChild (0).GetComponent<Image> ().sprite = sprite;
 	}
 }

@@ -91,7 +91,7 @@ public class TestKit : MonoBehaviour {
 		yield return new WaitForSeconds (1);
 
 		// TEST SOURCE
-		int temp = MysteryOpeningPrepare.getCasesCount ();
+		int savedCasesCount = MysteryOpeningPrepare.getCasesCount ();
 		MysteryOpeningPrepare.setCasesFromCloud (3);
 
 		click ("BackButton");
@@ -103,7 +103,7 @@ public class TestKit : MonoBehaviour {
 		click ("OpenButton");
 		yield return new WaitForSeconds (0.5f);
 
-		MysteryOpeningPrepare.setCasesFromCloud (temp);
+		MysteryOpeningPrepare.setCasesFromCloud (savedCasesCount);
 		report ("Mystery Case tested");
 
 		click ("BackButton");
@@ -174,14 +174,14 @@ public class TestKit : MonoBehaviour {
 		print("eq: "+eq);
 		print("eq: "+eq.Length);
 
-		var c = Inventory.CompressString(eq);
-		print("old compressed: "+c);
-		print("old compressed: "+c.Length);
+		var compressed = Inventory.CompressString(eq);
+		print("old compressed: "+compressed);
+		print("old compressed: "+compressed.Length);
 
-		var d = Inventory.DecompressString(c);
+		var decompressed = Inventory.DecompressString(compressed);
 
-		print("old decompressed: "+d);
-		print("old decompressed: "+d.Length);
+		print("old decompressed: "+decompressed);
+		print("old decompressed: "+decompressed.Length);
 	}
 
 	IEnumerator testCode(int code){

@@ -7,15 +7,15 @@ public class TextPadding : MonoBehaviour
 
 	void Start ()
 	{
-		string padding = string.Empty;
+		string left = string.Empty;
 		for (int i = 0; i < leftPadding; i++) {
-			padding += " ";
+			left += " ";
 		}
 		string right = string.Empty;
 		for (int i = 0; i < rightPadding; i++) {
 			right += " ";
 		}
 
-		GetComponent<Text> ().text = padding + GetComponent<Text> ().text+right;
+		GetComponent<Text> ().text = left + GetComponent<Text> ().text+right;
 	}
 }

@@ -125,12 +125,12 @@ public class TradeLobbyController : MonoBehaviour {
 					yield break;
 				}
 				Dictionary<string, System.Object> response =  Json.Deserialize(responseText) as Dictionary<string, System.Object>;
-				List<System.Object> inv = (List<System.Object>) response["invites"];
+				List<System.Object> invites = (List<System.Object>) response["invites"];
 
-				for(int j=0; j<inv.Count; j++){
-					Dictionary<string, System.Object> tmp = (Dictionary<string, System.Object>) inv[j];
+				for(int j=0; j<invites.Count; j++){
+					Dictionary<string, System.Object> invite = (Dictionary<string, System.Object>) invites[j];
 
-					AddInvitation((string)tmp["nick"], (string)tmp["password"]);
+					AddInvitation((string)invite["nick"], (string)invite["password"]);
 				}
 
 			}

@@ -111,8 +111,7 @@ public class TradeMatchMaker : MonoBehaviour {
 		joinMatchPassword = string.Empty;
 
 		if(success){
-			MatchInfo info = matchInfo;
-			NetworkManager.singleton.StartClient(info);
+			NetworkManager.singleton.StartClient(matchInfo);
 			TabManager.getInstance().openTradeExchangeTab();
 		}	
 	}

@@ -249,11 +249,11 @@ public class TradeupManager : MonoBehaviour {
     }
 
     public void showMultipleIcon(bool b) {
-        Image i = transform.GetChild(0).GetChild(1).GetChild(0).GetComponent<Image>();
+        Image icon = transform.GetChild(0).GetChild(1).GetChild(0).GetComponent<Image>();
         if (b) {
-            i.sprite = multipleModeIcon;
+            icon.sprite = multipleModeIcon;
         } else {
-            i.sprite = singleModeIcon;
+            icon.sprite = singleModeIcon;
         }
     }
 

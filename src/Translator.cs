@@ -90,7 +90,7 @@ public class Translator : MonoBehaviour
     {
         // Searches the scene by object name on every call, so callers need a GameObject named
         // GameManager that carries this component.
-        return GameObject.Find("GameManager").GetComponent<Translator>() as Translator;
+        return GameObject.Find("GameManager").GetComponent<Translator>();
     }
 
     public void setLanguage(string lang)
